@@ -1,0 +1,7 @@
+using UnityEngine;
+
+using ObteRia;
+
+public class MasterInterfaceControl : BaseMasterInterfaceControl
+{
+}
