@@ -1,4 +1,4 @@
-using UnityEngine;
+using ObteRia; using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
 

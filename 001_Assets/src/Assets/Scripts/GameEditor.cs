@@ -458,7 +458,7 @@ public class GameEditor : MonoBehaviour
 				
 				foreach(string key in paramsGen.Keys)
 				{
-					strParams = paramsGen[key] as String;
+					strParams = paramsGen[key] as System.String;
 					Debug.Log(strParams);
 					strParams = ReplaceParams(strParams);
 					
@@ -842,7 +842,7 @@ public class GameEditor : MonoBehaviour
 				string strParams;
 				foreach(string key in paramsGen.Keys)
 				{
-					strParams = paramsGen[key] as String;
+					strParams = paramsGen[key] as System.String;
 					strParams = ReplaceParams(strParams);
 					paramsCur = BaseActionsParser.ParsePairsNew(strParams);
 					_params.AddEx(key, paramsCur);	

@@ -402,7 +402,7 @@ namespace ObteRia
             }
         }
 
-        public void TuneupStateGO(InterfaceState interfaceState, float tm)
+        public void TuneupStateGO(InterfaceState interfaceState, float tm = 0f)
         {
             var stateGO = TuneStateGOParams(interfaceState);
             EnableStateGO(stateGO, tm);
@@ -429,7 +429,7 @@ namespace ObteRia
             }
         }
 
-        public void DisableStateGO(GameObject stateGO, float tm)
+        public void DisableStateGO(GameObject stateGO, float tm = 0f)
         {
             if (stateGO != null)
             {

@@ -169,25 +169,25 @@ public class Loc057Actions : MGActions
 	{
 		this.timeBeforeLocationSolved = 2f;
 
-		this._redPlane = windowControl.GetInterfaceControl("RedPlane");
-		this._bluePlane = windowControl.GetInterfaceControl("BluePlane");
+		this._redPlane = (BaseMasterInterfaceControl)windowControl.GetInterfaceControl("RedPlane");
+		this._bluePlane = (BaseMasterInterfaceControl)windowControl.GetInterfaceControl("BluePlane");
 
-		_listChip.Add(new Chip(windowControl.GetInterfaceControl("Blue1"), ChipType.blue));
-		_listChip.Add(new Chip(windowControl.GetInterfaceControl("Blue2"), ChipType.blue));
-		_listChip.Add(new Chip(windowControl.GetInterfaceControl("Blue3"), ChipType.blue));
-		_listChip.Add(new Chip(windowControl.GetInterfaceControl("Blue4"), ChipType.blue));
+		_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Blue1"), ChipType.blue));
+		_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Blue2"), ChipType.blue));
+		_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Blue3"), ChipType.blue));
+		_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Blue4"), ChipType.blue));
 		
 		for (int i = 1; i < 6; i++)
 		{
-			_listChip.Add(new Chip(windowControl.GetInterfaceControl("Red" + i), ChipType.red));
+			_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Red" + i), ChipType.red));
 		}
 		
-		Chip _curChip = new Chip(windowControl.GetInterfaceControl("Double"), ChipType.both);
+		Chip _curChip = new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Double"), ChipType.both);
 		_curChip.boltCount = 2;
 		_listChip.Add(_curChip);
 		
-		_listChip.Add(new Chip(windowControl.GetInterfaceControl("Energy1"), ChipType.energy));
-		_listChip.Add(new Chip(windowControl.GetInterfaceControl("Energy2"), ChipType.energy));
+		_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Energy1"), ChipType.energy));
+		_listChip.Add(new Chip((BaseMasterInterfaceControl)windowControl.GetInterfaceControl("Energy2"), ChipType.energy));
 
 		_chipSize = _listChip[0].obj.gameObject.renderer.bounds.size.x;
 
@@ -300,7 +300,7 @@ public class Loc057Actions : MGActions
 				{
 					string baseCtrl = cht.transform.gameObject.name;
 					baseCtrl = baseCtrl.Substring(0, 1).ToUpper() + (baseCtrl.Length > 1 ? baseCtrl.Substring(1) : string.Empty);
-					BaseMasterInterfaceControl newControl = windowControl.GetInterfaceControl(baseCtrl);
+					BaseMasterInterfaceControl newControl = (BaseMasterInterfaceControl)windowControl.GetInterfaceControl(baseCtrl);
 					if (newControl == _bluePlane)
 					{
 						onBluePlane = true;
@@ -539,7 +539,7 @@ public class Loc057Actions : MGActions
 					{
 						string baseCtrl = cht.transform.gameObject.name;
 						baseCtrl = baseCtrl.Substring(0, 1).ToUpper() + (baseCtrl.Length > 1 ? baseCtrl.Substring(1) : string.Empty);
-						BaseMasterInterfaceControl chip = windowControl.GetInterfaceControl(baseCtrl);
+						BaseMasterInterfaceControl chip = (BaseMasterInterfaceControl)windowControl.GetInterfaceControl(baseCtrl);
 						if (chip)
 						{
 							_curChipObj = _listChip.Find((Chip el) => {

@@ -1,4 +1,4 @@
-using System;
+using ObteRia; using System;
 using UnityEngine;
 using System.Collections;
 using System.Linq;

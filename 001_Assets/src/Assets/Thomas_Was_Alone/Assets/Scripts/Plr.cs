@@ -345,7 +345,7 @@ namespace ObteRia
     /// <param name="index"></param>
     /// <param name="save"></param>
     /// <returns></returns>
-    public static bool ChangeActive(int index, bool save)
+    public static bool ChangeActive(int index, bool save = true)
     {
       if (idx != -1)
       {

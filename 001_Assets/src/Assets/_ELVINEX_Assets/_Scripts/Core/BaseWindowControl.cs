@@ -1056,7 +1056,7 @@ namespace ObteRia
             wndMgr.ShowSimple("Tips");
         }
         // Скрывает подсказки
-        public void HideTips(object paramHash)
+        public void HideTips(object paramHash = null)
         {
             StartCoroutine(HideTipsCor(paramHash));
         }
@@ -1071,7 +1071,7 @@ namespace ObteRia
                WindowMgr.GetCurrentWindowControl().CallAction(prms["CallbackAction"] as string);
             }
         }
-        public void HideTipsAndSwitch(object paramHash)
+        public void HideTipsAndSwitch(object paramHash = null)
         {
             StartCoroutine(HideTipsAndSwitchCor());
         }
@@ -1246,7 +1246,7 @@ namespace ObteRia
             Hashtable msghash = CfgOptionalVal<Hashtable>(prms, "Parameters");
             CallToWindow(iName, window, msg, msghash);
         }
-        public static void CallToWindow(string fromName, string windowName, string msg, Hashtable prms)
+        public static void CallToWindow(string fromName, string windowName, string msg, Hashtable prms = null)
         {
             if (iWindowControls != null) {
                 if (iWindowControls.ContainsKey(windowName)) {

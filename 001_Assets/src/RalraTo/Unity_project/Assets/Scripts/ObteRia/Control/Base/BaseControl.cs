@@ -100,7 +100,7 @@ public class BaseControl : MonoBehaviour {
 		}
 	}
 
-  public void Init(GameObject controlOwner, string controlName, Hashtable controlConfig) {
+  public void Init(GameObject controlOwner, string controlName, Hashtable controlConfig = null) {
     iAlive = false;
     iOwner = controlOwner;
     iName = controlName;

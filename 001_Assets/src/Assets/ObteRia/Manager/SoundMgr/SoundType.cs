@@ -1,0 +1,6 @@
+// Категория звука в SoundMgr (своя громкость у эффектов и у музыки)
+public enum SoundType
+{
+	Sound,
+	Music
+}

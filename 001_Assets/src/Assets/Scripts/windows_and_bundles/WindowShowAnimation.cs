@@ -1,0 +1,6 @@
+// Как WindowMgr показывает / прячет окно: прозрачностью или через черный план
+public enum WindowShowAnimation
+{
+    Fade,
+    BlackPlane
+}

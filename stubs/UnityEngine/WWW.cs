@@ -1,0 +1,117 @@
+// Stand-in for UnityEngine.WWW: reads file:// URLs synchronously (done at once); other URLs fail (no network, headless).
+using System;
+using System.IO;
+
+namespace UnityEngine
+{
+	public sealed class WWW
+	{
+		readonly string _url;
+		readonly byte[] _bytes;
+		readonly string _error;
+
+		public WWW(string url)
+		{
+			_url = url;
+			string path = FilePath(url);
+			if (path == null) _error = "Unsupported URL (only file:// is served): " + url;
+			else if (!File.Exists(path)) _error = "Couldn't open file " + path;
+			else
+			{
+				try { _bytes = File.ReadAllBytes(path); }
+				catch (Exception e) { _error = "Couldn't read file " + path + ": " + e.Message; }
+			}
+		}
+
+		// "file:///abs/path", "file:////abs/path", "file://C:/path" → a local path (percent escapes decoded).
+		static string FilePath(string url)
+		{
+			if (url == null || !url.StartsWith("file:", StringComparison.OrdinalIgnoreCase)) return null;
+			string path = Uri.UnescapeDataString(url.Substring(5)).TrimStart('/');
+			if (path.Length >= 2 && path[1] == ':') return path;
+			return "/" + path;
+		}
+
+		public bool isDone { get { return true; } }
+		public string error { get { return _error; } }
+		public byte[] bytes { get { return _bytes == null ? new byte[0] : (byte[])_bytes.Clone(); } }
+		public int size { get { return _bytes == null ? 0 : _bytes.Length; } }
+		public string text { get { return AssetImport.Text(_bytes); } }
+
+		string Name { get { return Path.GetFileNameWithoutExtension(FilePath(_url) ?? string.Empty); } }
+
+		// A new blank texture each time, sized from the image header if any (64x64 otherwise).
+		public Texture2D texture
+		{
+			get
+			{
+				Texture2D tex = AssetImport.Texture(_bytes);
+				tex.name = Name;
+				return tex;
+			}
+		}
+
+		public void LoadImageIntoTexture(Texture2D tex)
+		{
+			int w = tex.width, h = tex.height;
+			AssetImport.ImageSize(_bytes, ref w, ref h);
+			tex.Reset(w, h);
+		}
+
+		public AudioClip audioClip
+		{
+			get
+			{
+				if (_bytes == null) return null;
+				var clip = new AudioClip(AssetImport.Seconds(_bytes));
+				clip.name = Name;
+				return clip;
+			}
+		}
+
+		public AudioClip oggVorbis { get { return audioClip; } }
+
+		public MovieTexture movie
+		{
+			get
+			{
+				if (_bytes == null) return null;
+				MovieTexture m = AssetImport.Movie(_bytes);
+				m.name = Name;
+				return m;
+			}
+		}
+
+		// The bundle file is read like a placeholder prefab: its main asset is that GameObject.
+		AssetBundle _bundle;
+		public AssetBundle assetBundle
+		{
+			get
+			{
+				if (_bytes == null) return null;
+				if (_bundle == null) _bundle = new AssetBundle(AssetImport.Prefab(_bytes, Name));
+				return _bundle;
+			}
+		}
+	}
+
+	public sealed class AssetBundle : Object
+	{
+		Object _mainAsset;
+
+		internal AssetBundle(Object mainAsset)
+		{
+			_mainAsset = mainAsset;
+			name = mainAsset.name;
+		}
+
+		public Object mainAsset { get { return _mainAsset; } }
+
+		// Objects loaded from the bundle are released too when unloadAllLoadedObjects (scene copies stay).
+		public void Unload(bool unloadAllLoadedObjects)
+		{
+			if (unloadAllLoadedObjects && (object)_mainAsset != null) Object.Destroy(_mainAsset);
+			_mainAsset = null;
+		}
+	}
+}

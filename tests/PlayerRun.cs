@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+
+// Runs the player (stubs/Player) as its own process on a script of input lines, with the user folder (XDG_DATA_HOME)
+// in userDir, and splits what it printed into one block per line ("> line" and what the player saw after it).
+public static class PlayerRun
+{
+	public static Dictionary<string, string> Run(string userDir, params string[] lines)
+	{
+		var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+		{
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			RedirectStandardError = true,
+			UseShellExecute = false,
+		};
+		psi.Environment["XDG_DATA_HOME"] = userDir;
+		using (Process p = Process.Start(psi))
+		{
+			var err = p.StandardError.ReadToEndAsync();
+			var output = p.StandardOutput.ReadToEndAsync();
+			foreach (string line in lines) p.StandardInput.WriteLine(line);
+			p.StandardInput.Flush();   // stdin stays open: the player ends by its own "quit"
+			if (!p.WaitForExit(120000))
+			{
+				p.Kill(true);
+				throw new TimeoutException("the player did not end; it printed:\n" + output.Result);
+			}
+			if (p.ExitCode != 0) throw new Exception("the player failed (" + p.ExitCode + "):\n" + output.Result + err.Result);
+			var blocks = new Dictionary<string, string>();
+			string key = null;
+			foreach (string line in output.Result.Split('\n'))
+			{
+				if (line.StartsWith("> ")) { key = line.Substring(2); blocks[key] = string.Empty; }
+				else if (key != null) blocks[key] += line + "\n";
+			}
+			return blocks;
+		}
+	}
+}
