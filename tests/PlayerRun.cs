@@ -1,7 +1,9 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using ObteRia;
 
 // Runs the player (stubs/Player) as its own process on a script of input lines, with the user folder (XDG_DATA_HOME)
 // in userDir, and splits what it printed into one block per line ("> line" and what the player saw after it).
@@ -38,5 +40,17 @@ public static class PlayerRun
 			}
 			return blocks;
 		}
+	}
+
+	// A first start that creates the profile "Tester", then the given PLAYER values (key, value, ...) written into it,
+	// as a player who has played that far would have them.
+	public static void NewProfile(string userDir, params object[] playerValues)
+	{
+		Run(userDir, "type Tester\\n", "quit");
+		string file = Directory.GetFiles(userDir, "_1_*.xml", SearchOption.AllDirectories)[0];
+		var player = new Hashtable();
+		PList.Load(file, player);
+		for (int i = 0; i + 1 < playerValues.Length; i += 2) player[playerValues[i]] = playerValues[i + 1];
+		PList.Save(file, player, false);
 	}
 }
