@@ -13,7 +13,7 @@ namespace ObteRia
 
             InputMgr.GetInstance();
             SoundMgr.GetInstance();
-            foreach (string snd in new string[] { "ButtonCursorUp", "ButtonPressed", "No" })
+            foreach (string snd in new string[] { "ButtonCursorUp", "ButtonPressed", "No", "ConsoleSlideUp", "HintFly", "WritingPen", "HiddenObjectPenalty", "SoundTest", "ElectroSparks", "ElectroSparks2", "ElectroSparks3", "SecretFound" })
             {
                 SoundMgr.RegSoundElement(snd, 1f);//общие звуки интерфейса (Resources/Sounds)
             }

@@ -356,9 +356,10 @@ public class Loc114Actions : MonoBehaviour
                 }
 
             }
-            _solved = (bool)cfg["solved"];
-            _doAnimate = (bool)cfg["DoAnimate"];
+            _solved = cfg.Contains("solved") && (bool)cfg["solved"];
+            _doAnimate = cfg.Contains("DoAnimate") && (bool)cfg["DoAnimate"];
         }
+        for (var cnt = 0; cnt < nCh; cnt++) _places[_chips[cnt].curNum].curColor = _chips[cnt].color;
 
         CheckSolve();
     }

@@ -174,12 +174,12 @@ public static class Sprt
 	#region Visibility and alpha
 
 	// плавно показать (до alpha) или скрыть (до 0) за time; childs - и дочерние;
-	// last - включить рендерер перед показом / выключить после скрытия
+	// показ включает рендерер; last - выключить рендерер после скрытия (AnimateFrames "turn next frame on" показывает кадр с last = false)
 	public static void FadeShow(this GameObject go, bool show, float alpha = 1f, float time = 0f, bool childs = false, bool last = true)
 	{
 		ForRenderers(go, childs, delegate(Renderer r)
 		{
-			if (show && last) r.enabled = true;
+			if (show) r.enabled = true;
 			SetOwnAlpha(r, show ? alpha : 0f);
 			StartTween(r, WithAlpha(DisplayedColor(r), show ? alpha : 0f), time, !show && last);
 		});
@@ -436,6 +436,7 @@ public static class Sprt
 
 	private static void SetDisplayed(Renderer r, Color c)
 	{
+		r.gameObject.SpriteTextVertexAlpha(c.a);   // текст (SpriteTextMesh) виден по альфе вершин
 		if (r.sharedMaterial != null) r.material.color = c;
 	}
 

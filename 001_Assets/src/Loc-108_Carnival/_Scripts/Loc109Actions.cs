@@ -28,7 +28,7 @@ public class Loc109Actions : MonoBehaviour
 	float tmMove = 0.2f;
 	float tmRotate = 0.5f;
 
-	int curStep = 7;
+	int curStep = 6;
 
 	int _rPlace = 30;
 
@@ -481,9 +481,10 @@ public class Loc109Actions : MonoBehaviour
 					_chips[i].PosGOtoCurrent();
 				}
 			}
-			_solved = (bool)h["solved"];
-			curStep = (int)h["curstep"];
+			_solved = h.Contains("solved") && (bool)h["solved"];
+			if (h.Contains("curstep")) curStep = (int)h["curstep"];
 		}
+		for (int i = 0; i < nCh; i++) _places[_chips[i].num].col = _chips[i].color;
 
 		CheckSolve();
 		RotateGear(curStep, curStep, true);

@@ -55,8 +55,8 @@ public class Loc054zoom1Actions : MGActions
         }
 
         string iName = obj.iName;
-        string mName = iName.Substring (0, 2);
-        string numCol = iName.Substring (2, 1);
+        string mName = iName.Substring (0, 1);
+        string numCol = iName.Substring (1, 1);
         int iRow = System.Convert.ToInt32 (numCol);
         if (Stat.isDebug && myDebug) Debug.Log ("Двигаем " + mName + ", " + iRow);
         switch (iRow) {

@@ -327,8 +327,8 @@ public class Loc102zoom3Actions: MonoBehaviour
 					this.curStep++;
 				}
 			}
-			this._solved = (bool)ht["solved"];
-			this._doAnimate = (bool)ht["DoAnimate"];
+			this._solved = ht.Contains("solved") && (bool)ht["solved"];
+			this._doAnimate = ht.Contains("DoAnimate") && (bool)ht["DoAnimate"];
 		}
 		
 		this.GetSavedPos();

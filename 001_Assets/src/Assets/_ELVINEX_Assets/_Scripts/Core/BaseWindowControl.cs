@@ -782,7 +782,7 @@ namespace ObteRia
            foreach(string key in cfg.Keys) {
                textObj = BaseControl.FindChildGO(gameObject, key);
                if (textObj == null)
-                   break;
+                   continue;
                val = cfg[key] as string;
                textmsg = Reg.GetText(iName, val); 
                if (!string.IsNullOrEmpty(textmsg)) {
@@ -1519,7 +1519,7 @@ namespace ObteRia
             if (iInterfaceControls.ContainsKey(disstr)) {
                 bool isSaved = ParamFromPairs<bool>(prms, "save", true, disstr);
                 if (CheckIfPairs(prms, disstr)) {
-                    ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(false, isSaved, true);
+                    ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(false, false, isSaved);
                 }
                 if (isSaved) SaveConfig();
             }
@@ -1539,7 +1539,7 @@ namespace ObteRia
                     if (!string.IsNullOrEmpty(disstr) && iInterfaceControls.ContainsKey(disstr)) {
                         bool isSaved = ParamFromPairs<bool>(prms, "save", true, disstr);
                         if (checkIf) {
-                            ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(false, isSaved, true);
+                            ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(false, false, isSaved);
                         }
                         if (isSaved) storeWindow = true;
                     }
@@ -1561,7 +1561,7 @@ namespace ObteRia
             if (iInterfaceControls.ContainsKey(disstr)) {
                 bool isSaved = ParamFromPairs<bool>(prms, "save", true, disstr);
                 if (CheckIfPairs(prms, disstr)) {
-                    ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(true, isSaved, true);
+                    ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(true, false, isSaved);
                 }
                 if (isSaved) SaveConfig();
             }
@@ -1581,7 +1581,7 @@ namespace ObteRia
                     if (!string.IsNullOrEmpty(disstr) && iInterfaceControls.ContainsKey(disstr)) {
                         bool isSaved = ParamFromPairs<bool>(prms, "save", true, disstr);
                         if (checkIf) {
-                            ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(true, isSaved, true);
+                            ((BaseMasterInterfaceControl)(iInterfaceControls[disstr])).ChangeInteractive(true, false, isSaved);
                         }
                         if (isSaved) storeWindow = true;
                     }

@@ -230,6 +230,7 @@ public class BaseControl : MonoBehaviour {
     Msg.RemoveListener(gameObject, "StopMusic", StopMusic);
     Msg.RemoveListener(gameObject, "PlayAmbient", PlayAmbient);
     Msg.RemoveListener(gameObject, "EnableWithChilds", EnableWithChilds);
+    Msg.RemoveListener(gameObject, "ShowWithChilds", ShowWithChilds);
 
     Msg.RemoveListener(gameObject, "VertexSwiming", VertexSwiming);
     Msg.RemoveListener(gameObject, "StopVertexSwiming", StopVertexSwiming);
@@ -329,12 +330,12 @@ public class BaseControl : MonoBehaviour {
     foreach(string actName in iAction.Keys){
       cfgActs = iAction[actName] as Hashtable;
       if(cfgActs == null)
-        break;
+        continue;
 
       foreach(string cfgName in cfgActs.Keys){
         cfgMsgs = cfgActs[cfgName] as Hashtable;
         if(cfgMsgs == null)
-          break;
+          continue;
 
         ParseMessage(cfgMsgs);
       }
@@ -1735,7 +1736,7 @@ if(go.transform.parent != null && go.transform.parent.name == go.name + "_Anchor
       }
       return;
     }
-    Hashtable prmsPairs = prms["ParametersPairs"] as Hashtable;
+    Hashtable prmsPairs = (prms["ParametersPairs"] ?? prms["Pairs"]) as Hashtable;  // пары из Parameters разбираются в "Pairs"
     if(prmsPairs == null){
       if(Stat.isDebug){
         Debug.LogWarning("paramHash[ParametersPairs] in VertexSwiming for " + iName + " is null!");
@@ -1786,7 +1787,7 @@ if(go.transform.parent != null && go.transform.parent.name == go.name + "_Anchor
       }
       return;
     }
-    Hashtable prmsPairs = prms["ParametersPairs"] as Hashtable;
+    Hashtable prmsPairs = (prms["ParametersPairs"] ?? prms["Pairs"]) as Hashtable;
     if(prmsPairs == null){
       return;
     }
