@@ -11,7 +11,13 @@ public static class PlayerRun
 {
 	public static Dictionary<string, string> Run(string userDir, params string[] lines)
 	{
-		var psi = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Player.dll"))
+		return RunWith(string.Empty, userDir, lines);
+	}
+
+	// The same with the player's arguments (e.g. "--editor -projectPath <dir>").
+	public static Dictionary<string, string> RunWith(string args, string userDir, params string[] lines)
+	{
+		var psi = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Player.dll") + "\" " + args)
 		{
 			RedirectStandardInput = true,
 			RedirectStandardOutput = true,

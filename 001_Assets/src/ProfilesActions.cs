@@ -32,6 +32,7 @@ public class ProfilesActions : MonoBehaviour
 	private BaseWindowControl _windowControl;
 	private GameObject _selectedGO;
 	private int _selected = -1;
+	private bool _shown = false;
 	#endregion //[Fields]
 
 	#region [Methods]
@@ -55,7 +56,18 @@ public class ProfilesActions : MonoBehaviour
 	{
 		_windowControl = gameObject.GetComponent<BaseWindowControl>();
 		_selectedGO = BaseControl.FindChildGO(gameObject, "Selected");
-		_windowControl.AddJumpPrepare("ProfileNew");
+		_windowControl.AddJumpPrepare("MainMenu");
+	}
+	//-----------------------------------------------------------------
+	// Конфиг окна сохраняется в папку профиля (стена достижений - своя у каждого игрока): скрытое окно выгружается
+	// (конфиг - в папку текущего профиля) и при следующем показе загрузится для активного профиля.
+	void Update()
+	{
+		if (_shown && _windowControl.iState == WindowState.Hide)
+		{
+			_shown = false;
+			WindowMgr.UnloadWindow(gameObject.name);
+		}
 	}
 	//-----------------------------------------------------------------
 	// Имена профилей в ячейках; пустые ячейки выключены; выбран активный профиль.
@@ -72,6 +84,7 @@ public class ProfilesActions : MonoBehaviour
 		BaseMasterInterfaceControl newButton = _windowControl.GetInterfaceControl("New") as BaseMasterInterfaceControl;
 		if (newButton != null) newButton.ChangeEnabled(newPlayer != -1, newPlayer != -1);
 		Select(Plr.idx);
+		_shown = true;
 	}
 	//-----------------------------------------------------------------
 	void SelectPlayer(System.Object paramHash)
@@ -96,28 +109,49 @@ public class ProfilesActions : MonoBehaviour
 		}
 	}
 	//-----------------------------------------------------------------
-	// Выбранный профиль становится активным.
+	// Выбранный профиль становится активным; затем главное меню.
 	void LoadSelectedPlayer(System.Object paramHash)
 	{
 		if (_selected != -1 && _selected != Plr.idx)
 		{
-			Plr.ChangeActive(_selected);
-		}
-	}
-	//-----------------------------------------------------------------
-	// Удаляет выбранный профиль; без профилей - создание нового.
-	void DeletePlayer(System.Object paramHash)
-	{
-		if (_selected == -1) return;
-		Plr.Delete(_selected);
-		if (Plr.NamesIsEmpty())
-		{
-			WindowMgr.GetInstance().Show("ProfileNew");
+			WindowMgr.GetInstance().StartCoroutine(ChangeActiveCor(_selected, false));
 		}
 		else
 		{
+			WindowMgr.GetInstance().Show("MainMenu");
+		}
+	}
+	//-----------------------------------------------------------------
+	// Удаляет выбранный профиль; удаление активного - как его смена (без профилей главное меню само покажет создание профиля).
+	void DeletePlayer(System.Object paramHash)
+	{
+		if (_selected == -1) return;
+		if (_selected == Plr.idx)
+		{
+			WindowMgr.GetInstance().StartCoroutine(ChangeActiveCor(_selected, true));
+		}
+		else
+		{
+			Plr.Delete(_selected);
 			LoadPlayerList(null);
 		}
+	}
+	//-----------------------------------------------------------------
+	// Профиль меняется (или удаляется) после выгрузки окна: главное меню, окно скрыто и выгружено, смена профиля,
+	// и главное меню заново приветствует игрока (или показывает создание профиля).
+	static IEnumerator ChangeActiveCor(int index, bool delete)
+	{
+		WindowMgr.GetInstance().Show("MainMenu");
+		while (WindowMgr.GetWindowControl("PlayerRoom") != null)
+		{
+			yield return null;
+		}
+		if (delete)
+			Plr.Delete(index);
+		else
+			Plr.ChangeActive(index);
+		BaseWindowControl mainMenu = WindowMgr.GetWindowControl("MainMenu");
+		if (mainMenu != null) mainMenu.CallAction("BeginInteractive");
 	}
 	#endregion //[Methods]
 }

@@ -1,7 +1,9 @@
 // Stand-in for the host's part of Unity's player: it opens the game's first scene as Unity loads it, runs the
 // frames, plays a player's input read a line at a time from standard input, and after each line prints what the
-// player would see (View.cs). Commands (README, "Start"):
-//   click <path> | click <x> <y>     drag <x1> <y1> <x2> <y2>     key <KeyCode>     type <text> (\n Enter, \b Backspace)
+// player would see (View.cs). With the argument --editor it is the Unity editor's play mode instead (Application.isEditor);
+// -projectPath <dir> gives the project folder (holding Load/ and Resources/), as the editor's own argument does.
+// Commands (README, "Start"):
+//   click <path> | click <x> <y>     drag <x1> <y1> <x2> <y2>     key <KeyCode>[+<KeyCode>...]     type <text> (\n Enter, \b Backspace)
 //   gui <label>                      wait <seconds>               quit              # comment
 using System;
 using System.Globalization;
@@ -13,8 +15,11 @@ static class Program
 	const float Settle = 0.5f;   // game time run after each input line
 	const float Boot = 3f;       // game time run after the scene is opened
 
-	static int Main()
+	static int Main(string[] args)
 	{
+		EngineHost.IsEditor = Array.IndexOf(args, "--editor") >= 0;
+		int project = Array.IndexOf(args, "-projectPath");   // the editor's project folder (Load/, Resources/)
+		if (project >= 0 && project + 1 < args.Length) EngineHost.ProjectRoot = args[project + 1];
 		View.Listen();
 		OpenFirstScene();
 		EngineHost.Run(Boot);
@@ -91,11 +96,15 @@ static class Program
 				for (int i = 1; i <= 10; i++) Mouse(Vector3.Lerp(p, q, i / 10f));
 				Button(false);
 				break;
-			case "key":
-				KeyCode key;
-				if (!Enum.TryParse(arg, true, out key)) { error = "no key '" + arg + "'"; return true; }
-				EngineHost.SetKey(key, true); EngineHost.Step(2);
-				EngineHost.SetKey(key, false); EngineHost.Step(1);
+			case "key":   // keys joined by '+' are pressed in that order and held together (key LeftAlt+Return)
+				string[] names = arg.Split('+');
+				KeyCode[] keys = new KeyCode[names.Length];
+				for (int i = 0; i < names.Length; i++)
+					if (!Enum.TryParse(names[i].Trim(), true, out keys[i])) { error = "no key '" + names[i] + "'"; return true; }
+				foreach (KeyCode k in keys) { EngineHost.SetKey(k, true); EngineHost.Step(1); }
+				EngineHost.Step(1);
+				foreach (KeyCode k in keys) EngineHost.SetKey(k, false);
+				EngineHost.Step(1);
 				break;
 			case "type":
 				EngineHost.TypeText(arg.Replace("\\n", "\n").Replace("\\b", "\b")); EngineHost.Step(1);

@@ -22,7 +22,8 @@ namespace UnityEngine
 		// A Linux player: the game's Windows/OSX-only branches (path separators, Documents folder, media formats) stay off.
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 
-		public static bool isEditor { get { return false; } }
+		// The host says whether it is the editor's play mode (EngineHost.IsEditor) or a player (the default).
+		public static bool isEditor { get { return EngineHost.IsEditor; } }
 
 		// Unity editor semantics: <project>/Assets (the game takes its parent folder as the one holding Load/).
 		public static string dataPath { get { return EngineHost.ProjectRoot + "/Assets"; } }

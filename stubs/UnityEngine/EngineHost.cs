@@ -21,6 +21,12 @@ namespace UnityEngine
 		static bool inEndOfFramePass;
 		static float _frameTime = 0.02f;
 
+		// Unity's runtime (Mono with its I18N assemblies) has the Windows code pages (e.g. Windows-1251); .NET registers them on demand.
+		static EngineHost()
+		{
+			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+		}
+
 		static partial void OnReset();
 		static partial void OnGUIBegin();
 		static partial void OnGUIEnd();
@@ -71,6 +77,9 @@ namespace UnityEngine
 			while (Time.now + 1e-7 < end) Frame();
 		}
 
+		// True when the host is the editor's play mode rather than a player (Application.isEditor); kept by Reset.
+		public static bool IsEditor { get; set; }
+
 		// Input held for the next frames (pixels, origin bottom left).
 		public static void SetMousePosition(Vector3 screenPos) { Input.nextMouse = screenPos; }
 
@@ -106,6 +115,9 @@ namespace UnityEngine
 		{
 			frameCount++;
 			Input.Apply();
+			// a standalone player switches full screen by itself on Alt+Enter (the game sees Screen.fullScreen change)
+			if (!IsEditor && Input.GetKeyDown(KeyCode.Return) && (Input.GetKey(KeyCode.LeftAlt) || Input.GetKey(KeyCode.RightAlt)))
+				Screen.fullScreen = !Screen.fullScreen;
 			Time.delta = _frameTime;
 
 			foreach (MonoBehaviour mb in Behaviours())

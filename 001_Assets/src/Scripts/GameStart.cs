@@ -13,13 +13,31 @@ namespace ObteRia
 
             InputMgr.GetInstance();
             SoundMgr.GetInstance();
-            foreach (string snd in new string[] { "ButtonCursorUp", "ButtonPressed", "No", "ConsoleSlideUp", "HintFly", "WritingPen", "HiddenObjectPenalty", "SoundTest", "ElectroSparks", "ElectroSparks2", "ElectroSparks3", "SecretFound" })
+            foreach (string snd in new string[] { "ButtonCursorUp", "ButtonPressed", "No", "ConsoleSlideUp", "HintFly", "WritingPen", "HiddenObjectPenalty", "SoundTest", "ElectroSparks", "ElectroSparks2", "ElectroSparks3", "SecretFound", "ElectroSparks1", "FireLoop", "Crow1", "Crow2" })
             {
                 SoundMgr.RegSoundElement(snd, 1f);//общие звуки интерфейса (Resources/Sounds)
             }
             VideoMgr.GetInstance();
             InventoryMgr.GetInstance();
             Reg.Set("MANAGERS", "WindowMgr", WindowMgr.GetInstance());
+
+            gameObject.AddComponent<DelayInput>();//гасит ввод 0.2 с после клика и Escape (раньше InputMgr в кадре)
+            if (Application.isEditor)
+            {
+                // игровой редактор: только в редакторе (как и клавиши читов InputMgr), включён, пока включены читы
+                // (его Start берёт список всех предметов, который InventoryMgr грузит по CheatsEnable)
+                _editor = gameObject.AddComponent<GameEditor>();
+                _editor.enabled = Reg.GetCheatMode();
+                Msg.AddListener("CheatsEnable", new MsgDelegate0(CheatsSwitched));
+                Msg.AddListener("CheatsDisable", new MsgDelegate0(CheatsSwitched));
+            }
+        }
+
+        private GameEditor _editor;
+
+        private void CheatsSwitched()
+        {
+            _editor.enabled = Reg.GetCheatMode();
         }
 
         void Start()

@@ -230,6 +230,7 @@ public class Loc_52_ghost : FXPrefab
 
     void End()
     {
+        startUpdate = false;
         ctrl.DisableIfInterface();
     }
 }

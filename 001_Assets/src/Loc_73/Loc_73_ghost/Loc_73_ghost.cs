@@ -184,6 +184,7 @@ public class Loc_73_ghost : FXPrefab
 
     void End()
     {
+        startUpdate = false;
         ctrl.DisableIfInterface();
         CallbackAction();
     }

@@ -7,6 +7,7 @@ public class DoScrollTexture : Do
 	private Material mat = null;
 	private Texture2D tex1 = null;
 	private Texture2D tex2 = null;
+	private Material matOld = null;
 
 	public string texName = "Sky";
 	public float scrollSpeedX = 0.02f;
@@ -90,7 +91,7 @@ public class DoScrollTexture : Do
 			mat = new Material(Shader.Find("Simple/Back"));
 			break;
 		}
-		Destroy(renderer.material);
+		matOld = renderer.material;
 		renderer.material = mat;
 
 		mat.SetTexture("_SecondTex", tex2);
@@ -122,7 +123,7 @@ public class DoScrollTexture : Do
 	protected override void OnKill()
 	{
 		Destroy(mat);
-		renderer.material = renderer.material;
+		renderer.material = matOld;
 		CallbackAction();
 	}
 }

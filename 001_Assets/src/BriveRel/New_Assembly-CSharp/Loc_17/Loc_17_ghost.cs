@@ -211,6 +211,7 @@ public class Loc_17_ghost : FXPrefab
     //ЭНд фила/фкешена!
     void End()
     {
+        startUpdate = false;
 
         ctrl.DisableIfInterface();
 

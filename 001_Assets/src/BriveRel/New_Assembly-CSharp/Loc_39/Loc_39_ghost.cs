@@ -239,6 +239,7 @@ public class Loc_39_ghost : FXPrefab
     //ЭНд фила/фкешена!
     void End()
     {
+        startUpdate = false;
 
         ctrl.DisableIfInterface();
 

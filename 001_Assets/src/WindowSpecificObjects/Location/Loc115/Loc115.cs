@@ -534,8 +534,8 @@ public class Loc115Actions : MonoBehaviour {
 					this._mirrors[i].curAngle = (int)_chips[i];
 				}
 			}
-			this._solved = (bool)_saved["solved"];
-			this._doAnimate = (bool)_saved["DoAnimate"];
+			this._solved = _saved.Contains("solved") && (bool)_saved["solved"];
+			this._doAnimate = _saved.Contains("DoAnimate") && (bool)_saved["DoAnimate"];
 		}
 		if(_doAnimate && !_solved) StartCoroutine(SetInPlaces());
 	}

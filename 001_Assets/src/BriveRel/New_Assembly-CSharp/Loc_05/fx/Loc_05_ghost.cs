@@ -218,6 +218,7 @@ public class Loc_05_ghost : FXPrefab
     //ЭНд фила/фкешена!
     void End()
     {
+        startUpdate = false;
         ctrl.DisableIfInterface();
 
         CallbackAction();

@@ -725,6 +725,11 @@ public class Loc002Actions : MGActions
             Sprt.FadeShow(ctrl.gameObject, false, 1, tm, false, true);
         }
         yield return new WaitForSeconds(tm + 0.1f);
+        foreach (Way w in _ways)
+        {
+            w.hasChip = false;
+            w.chip = null;
+        }
         for (int i = 0; i < _chips.Length; i++)
         {
             PutChip(arrSolv[i], _chips[i], true);

@@ -60,6 +60,7 @@ startUpdate=true;
 	
 	void End()
 	{
+		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

@@ -138,6 +138,7 @@ startUpdate=true;
 	
 	void End()
 	{
+		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

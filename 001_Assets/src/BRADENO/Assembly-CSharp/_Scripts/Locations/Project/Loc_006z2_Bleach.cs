@@ -89,6 +89,7 @@ startUpdate=true;
 	
 	void End()
 	{
+		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

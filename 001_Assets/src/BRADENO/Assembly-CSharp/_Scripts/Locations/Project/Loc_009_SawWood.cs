@@ -290,6 +290,7 @@ startUpdate=true;
 	
 	void End()
 	{
+		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

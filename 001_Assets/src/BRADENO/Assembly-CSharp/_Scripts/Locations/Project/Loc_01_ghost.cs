@@ -213,6 +213,7 @@ startUpdate=true;
 	
 	void End()
 	{
+		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

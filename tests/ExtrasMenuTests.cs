@@ -1,0 +1,167 @@
+using System;
+using System.Collections;
+using System.IO;
+using ObteRia;
+using Xunit;
+
+// The menu windows Help, Info, Intro, Achievements, TrophyRoom, UpgradeRoom, Extras (+ LockedCE) and StrategyGuide,
+// played through the player. Windows without a button of their own yet are reached the way a saved game reaches them:
+// the profile's PLAYER/LastWindow, shown by MainMenu/Play.
+public class ExtrasMenuTests : IDisposable
+{
+	readonly string user = Path.Combine(Path.GetTempPath(), "ObteRiaExtras" + Path.GetRandomFileName());
+
+	public ExtrasMenuTests()
+	{
+		Directory.CreateDirectory(user);
+	}
+
+	public void Dispose()
+	{
+		Directory.Delete(user, true);
+	}
+
+	string PlayerFile(string name)
+	{
+		return Path.Combine(Directory.GetDirectories(user, "Players", SearchOption.AllDirectories)[0], "1", name);
+	}
+
+	[Fact]
+	public void HelpTurnsItsPagesRoundBothWays()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Help");
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click Help/Next", "click Help/Prev", "click 312 120", "quit");
+		Assert.Contains("\"Help page 1\"", run["wait 1"]);
+		Assert.Contains("\"Help page 2\"", run["click Help/Next"]);
+		Assert.Contains("\"Help page 1\"", run["click Help/Prev"]);
+		Assert.Contains("\"Help page 8\"", run["click 312 120"]);   // Prev again: before page 1 comes the last page
+	}
+
+	[Fact]
+	public void InfoShowsTheCreditsAndOpensTheForumLink()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Info");
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "click Info/Forum", "quit");
+		Assert.Contains("see Info/creditsBack", run["wait 2"]);
+		Assert.Contains("Application.OpenURL: https://example.com/forum", run["click Info/Forum"]);
+	}
+
+	[Fact]
+	public void IntroAfterDifficultyPlaysWithSubtitlesThenGoesToTheFirstLocation()
+	{
+		var run = PlayerRun.Run(user, "type Tester\\n", "click MainMenu/Play", "click Difficulty/Casual", "wait 1", "wait 10", "quit");
+		Assert.Contains("see Intro/1 ", run["wait 1"]);
+		Assert.Contains("\"The letter came on a stormy night.\"", run["wait 1"]);
+		Assert.DoesNotContain("see Intro/", run["wait 10"]);   // the movie (10 s) ended
+		Assert.Contains("see Loc_001/", run["wait 10"]);
+		var player = new Hashtable();
+		PList.Load(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0], player);
+		Assert.Equal(false, player["FirstRun"]);
+	}
+
+	[Fact]
+	public void IntroSkipAppearsAfterFiveSecondsAndLeavesAtOnce()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Intro");
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 3", "wait 3.5", "click Intro/1/textSkip", "wait 1", "quit");
+		Assert.DoesNotContain("textSkip", run["wait 3"]);
+		Assert.Contains("see Intro/1/textSkip", run["wait 3.5"]);
+		Assert.Contains("see Loc_001/", run["wait 1"]);   // 8 s into a 10 s movie
+	}
+
+	[Fact]
+	public void AnAchievementPopsUpOverTheConsoleAndGoesAway()
+	{
+		// The first location, as saved by a game in which its start earns the achievement gameplay12 (the popup waits
+		// for the console's inventory: its water stream, a mini-game, was already stopped).
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001");
+		var loc = new Hashtable();
+		PList.Load(Path.Combine(UnityEngine.EngineHost.ProjectRoot, "Load", "Controls", "Loc_001.xml"), loc);
+		var stream = ((Hashtable)loc["InterfaceControls"])["stream"] as Hashtable;
+		if (stream != null) stream["Enabled"] = false;
+		var actions = (Hashtable)loc["Actions"];
+		var begin = actions["BeginInteractive"] as Hashtable ?? new Hashtable();
+		begin["99"] = new Hashtable { { "Message", "AchievementsMessageLink" }, { "Parameters", "gameplay12" } };
+		actions["BeginInteractive"] = begin;
+		PList.Save(PlayerFile("Loc_001.xml"), loc, false);
+
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "wait 4", "quit");
+		Assert.Contains("see Achievements/gameplay12 ", run["wait 2"]);
+		Assert.Contains("\"Achievement: gameplay12\"", run["wait 2"]);
+		Assert.DoesNotContain("see Achievements/", run["wait 4"]);
+	}
+
+	[Fact]
+	public void TrophyRoomPagesWrapAndUnfoundHerbsHaveNoName()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "TrophyRoom");
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click TrophyRoom/Left", "quit");
+		Assert.Contains("\"Found 0/15\"", run["wait 1"]);
+		Assert.Contains("see TrophyRoom/herb1 ", run["wait 1"]);
+		Assert.Contains("see TrophyRoom/herb15 ", run["click TrophyRoom/Left"]);
+		Assert.DoesNotContain("textRealName", run["click TrophyRoom/Left"]);
+	}
+
+	[Fact]
+	public void TrophyRoomOpensOnTheHerbALocationSent()
+	{
+		// A location sent TrophyRoomMessageLink 5 while the trophy room was not loaded: the message waits in Shared.
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "TrophyRoom");
+		var shared = new Hashtable();
+		PList.Load(PlayerFile("Shared.xml"), shared);
+		var msg = new Hashtable { { "Message", "TrophyRoomMessageLink" }, { "Parameters", "5" } };
+		shared["TrophyRoom"] = new Hashtable { { "DoMessages", new ArrayList { msg } } };
+		PList.Save(PlayerFile("Shared.xml"), shared, false);
+
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "quit");
+		Assert.Contains("\"Found 1/15\"", run["wait 1"]);
+		Assert.Contains("see TrophyRoom/herb5 ", run["wait 1"]);
+		Assert.Contains("\"Herb 5\"", run["wait 1"]);
+	}
+
+	[Fact]
+	public void UpgradeRoomSellsWhatTheMoneyPaysForAndRefusesTheRest()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "UpgradeRoom", "Money", 100f);
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click UpgradeRoom/g0_Enabled", "click UpgradeRoom/g1_Enabled", "quit");
+		Assert.Contains("textMoneyCount at", run["wait 1"]);
+		Assert.Contains("\"100\"", run["wait 1"]);
+		Assert.Contains("see UpgradeRoom/g0 ", run["click UpgradeRoom/g0_Enabled"]);   // costs 50
+		Assert.Contains("\"50\"", run["click UpgradeRoom/g0_Enabled"]);
+		Assert.DoesNotContain("see UpgradeRoom/g1 ", run["click UpgradeRoom/g1_Enabled"]);   // costs 100
+		Assert.Contains("\"50\"", run["click UpgradeRoom/g1_Enabled"]);
+		var player = new Hashtable();
+		PList.Load(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0], player);
+		Assert.Equal(50f, player["Money"]);
+	}
+
+	[Fact]
+	public void ExtrasLocksUnplayedMiniGamesAndTheDemoLocksTheCollectorsEdition()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "Minigames", new ArrayList { "Loc_007" });
+		var run = PlayerRun.Run(user, "click MainMenu/Extras", "wait 1", "click Extras/ConceptArtNext", "click Extras/ConceptArtSet",
+			"click LockedCE/Ok", "quit");
+		Assert.Contains("see Extras/MG2 at 680,560 [click]", run["wait 1"]);   // Loc_007 was played
+		Assert.Contains("see Extras/MG1 at 600,560\n", run["wait 1"]);
+		Assert.Contains("\"2/10\"", run["click Extras/ConceptArtNext"]);
+		Assert.Contains("see LockedCE/Ok", run["click Extras/ConceptArtSet"]);   // SETTINGS/Limit: the demo
+		Assert.DoesNotContain("see LockedCE", run["click LockedCE/Ok"]);
+		Assert.Contains("see Extras/ConceptArtSet", run["click LockedCE/Ok"]);
+	}
+
+	[Fact]
+	public void StrategyGuideOpensChaptersTurnsPagesWithinTheDemoAndZooms()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "StrategyGuide");
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click StrategyGuide/HomeChapter3", "click StrategyGuide/Right",
+			"click 940 400", "click StrategyGuide/Plane1", "quit");
+		Assert.Contains("see StrategyGuide/HomeChapter3 at 512,525 [click]", run["wait 1"]);
+		Assert.Contains("see StrategyGuide/HomeChapter4 at 512,480\n", run["wait 1"]);   // past the demo
+		Assert.Contains("\"5/6\"", run["click StrategyGuide/HomeChapter3"]);
+		Assert.Contains("\"Chapter 3\"", run["click StrategyGuide/HomeChapter3"]);
+		Assert.Contains("\"Guide page 5\"", run["click StrategyGuide/HomeChapter3"]);
+		Assert.Contains("\"6/6\"", run["click StrategyGuide/Right"]);
+		Assert.Contains("\"1/6\"", run["click 940 400"]);   // the demo ends before chapter 4 (page 7)
+		Assert.Contains("see StrategyGuide/Plane1 at 512,419", run["click StrategyGuide/Plane1"]);
+	}
+}
