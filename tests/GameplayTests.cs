@@ -101,7 +101,7 @@ public class GameplayTests
 		{
 			var run = Play(user, "wait 92", "wait 90", "click Console/border_Right/btn_Hint", "wait 2",
 				"click Console/border_Inv/btn_Unlock/btn_Active_Unlock", "wait 1.1", "click Console/border_Inv/InventoryRight", "wait 1.2",
-				"click Console/border_Inv/Inventory1", "click 600 650", "wait 1.3", "click Console/border_Left/btn_Menu");
+				"click Console/border_Inv/Inventory1", "click Console/border_Inv/Inventory2", "click 600 650", "wait 1.3", "click Console/border_Left/btn_Menu");
 			// difficulty 1: the mini-game skip charges in 180 s, not 90
 			Assert.Contains("textHINT at 931,20 \"Skip\"", run["wait 92"]);
 			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 92"]);
@@ -111,14 +111,17 @@ public class GameplayTests
 			Assert.Contains("see Console/border_Inv/Inventory7 at 752,45 [click]", run["wait 1.1"]);
 			Assert.Contains("see Console/border_Inv/InventoryLeft at 212,45\n", run["wait 1.1"]);
 			Assert.Contains("see Console/border_Inv/InventoryLeft at 212,45 [click]", run["wait 1.2"]);
-			// the first slot now holds the second item: picked onto the cursor, with its tip
-			string picked = run["click Console/border_Inv/Inventory1"];
-			Assert.Contains("see Console/Coin at 272,45", picked);
-			Assert.Contains("\"Silver coin\"", picked);
-			Assert.DoesNotContain("see Console/border_Inv/Inventory1 at 272,45 [click]", picked);
-			// a click on nothing returns it to its slot
-			Assert.DoesNotContain("see Console/Coin", run["wait 1.3"]);
-			Assert.Contains("see Console/border_Inv/Inventory1 at 272,45 [click]", run["wait 1.3"]);
+			// the first slot now holds the second item: picked onto the cursor
+			Assert.Contains("see Console/Coin at 272,45", run["click Console/border_Inv/Inventory1"]);
+			// held over the next slot, that one's tip shows; a click there swaps: the coin goes back, the lens is taken
+			string swapped = run["click Console/border_Inv/Inventory2"];
+			Assert.Contains("see Console/Lens at 352,45", swapped);
+			Assert.Contains("InvTips at 354,54 \"Lens\"", swapped);
+			Assert.DoesNotContain("see Console/Coin", swapped);
+			// a click on nothing returns it to its slot, the tip gone with it
+			Assert.DoesNotContain("see Console/Lens", run["wait 1.3"]);
+			Assert.DoesNotContain("InvTips", run["wait 1.3"]);
+			Assert.Contains("see Console/border_Inv/Inventory2 at 352,45 [click]", run["wait 1.3"]);
 			// the menu button pauses
 			Assert.Contains("see GamePause/Continue", run["click Console/border_Left/btn_Menu"]);
 
@@ -163,6 +166,7 @@ public class GameplayTests
 			Assert.Contains("see Loc_001/Back", back);
 			Assert.DoesNotContain("see Loc_003/", back);
 			Assert.Contains("see Achievements/", back);
+			Assert.DoesNotContain("see Loc_001/toHO", back);   // its way in closed by the scene's LocationSolved1
 			string saved = File.ReadAllText(ProfileFile(user, "Loc_003"));
 			Assert.Contains("<key>SolvedHOSet</key><array><integer>1</integer></array>", saved);
 			Assert.Contains("<key>Lens</key>", File.ReadAllText(ProfileFile(user, "Objects")));
@@ -238,13 +242,13 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void DialogueShowsItsLinesInTheHudTheFaceTalksAndSkipGoesBack()
+	public void DialogueShowsItsLinesInTheHudTheFaceTalksAndSkipGoesBackAZoomWithoutHudSlidesItOut()
 	{
 		string user = NewUser();
 		try
 		{
 			var run = Play(user, Concat(SkipStream, new[] { "click Loc_001/stranger", "wait 0.31", "wait 0.32", "wait 0.33", "click Console/NextDialogue", "wait 1.2",
-				"click Console/SkipDialogue", "wait 1.3" }));
+				"click Console/SkipDialogue", "wait 1.3", "click Loc_001/painting", "wait 1.4", "click Loc_001zoom2/close", "wait 1.5" }));
 			string first = run["wait 0.33"];
 			Assert.Contains("see Loc_001dlg/Back", first);
 			Assert.Contains("see Console/border_Dialogue/textDlgMessage at 522,119 \"Good evening, stranger.\"", first);
@@ -258,6 +262,12 @@ public class GameplayTests
 			Assert.DoesNotContain("see Console/NextDialogue", back);
 			Assert.Contains("see Loc_001/stranger", back);
 			Assert.Contains("see Console/border_Inv at", back);
+			// a zoom with no HUD: the side borders slide out, and back in on return
+			Assert.Contains("see Loc_001zoom2/Back", run["wait 1.4"]);
+			Assert.DoesNotContain("see Console/border_Left at", run["wait 1.4"]);
+			Assert.DoesNotContain("see Console/border_Right at", run["wait 1.4"]);
+			Assert.Contains("see Console/border_Left at 95,60", run["wait 1.5"]);
+			Assert.Contains("see Console/border_Right at 929,60", run["wait 1.5"]);
 		}
 		finally
 		{
@@ -296,13 +306,18 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void ThoughtsChangeAndHideOnAFarClickDiaryMessageGlowsAndTheDiaryOpensAndCloses()
+	public void TaskShowsThoughtsChangeAndHideOnAFarClickDiaryMessageGlowsAndTheDiaryOpensAndCloses()
 	{
 		string user = NewUser();
 		try
 		{
-			var run = Play(user, Concat(SkipStream, new[] { "click Loc_001/window", "click 700 700", "wait 1.1", "click 150 600",
+			var run = Play(user, Concat(SkipStream, new[] { "click Console/border_Left/btn_Eye", "wait 0.9", "click HintTable/Back", "wait 0.95",
+				"click Loc_001/window", "click 700 700", "wait 1.1", "click 150 600",
 				"click Console/border_Left/btn_Diary", "wait 1.2", "click DiaryBook/Close", "wait 1.3" }));
+			// the eye shows the current task over the scene; a click on it hides it
+			Assert.Contains("see HintTable/Helpers/textMessage", run["wait 0.9"]);
+			Assert.Contains("\"Stop the water, then find what the house hides.\"", run["wait 0.9"]);
+			Assert.DoesNotContain("see HintTable/", run["wait 0.95"]);
 			// a thought on top of the screen, and a diary entry: the diary button glows
 			string first = run["click Loc_001/window"];
 			Assert.Contains("see Console/PlaneFieldUp/TextFieldUp", first);
@@ -326,7 +341,7 @@ public class GameplayTests
 	}
 
 	[Fact]
-	public void HintInAHiddenObjectSceneChargesIn45SecondsAtDifficulty0AndMarksTheSceneHinted()
+	public void HintInAHiddenObjectSceneChargesIn45SecondsAtDifficulty0MarksTheSceneHintedAndNeverChargesAtDifficulty2()
 	{
 		string user = NewUser();
 		try
@@ -339,6 +354,19 @@ public class GameplayTests
 			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 1.2"]);
 			Assert.DoesNotContain("see Console/border_Right/btn_Hint/hintProg1 ", run["wait 1.2"]);
 			Assert.Contains("<key>Hinted</key><true />", File.ReadAllText(ProfileFile(user, "Loc_003")));
+
+			// difficulty 2: no hints and no skips at all
+			string hard = NewUser("Difficulty", 2);
+			try
+			{
+				var none = Play(hard, "wait 200", "click Loc_001/toHO", "wait 130");
+				Assert.DoesNotContain("btn_Hint at 929,70 [click]", none["wait 200"]);
+				Assert.DoesNotContain("btn_Hint at 929,70 [click]", none["wait 130"]);
+			}
+			finally
+			{
+				Directory.Delete(hard, true);
+			}
 		}
 		finally
 		{

@@ -17,6 +17,11 @@ namespace ObteRia
             {
                 SoundMgr.RegSoundElement(snd, 1f);//общие звуки интерфейса (Resources/Sounds)
             }
+            foreach (string fnt in new string[] { "FontTexture1", "FontTexture2", "FontTexture3", "FontTexture4" })
+            {
+                Texture2D tex = Resources.Load("Fonts/" + fnt) as Texture2D;
+                if (tex != null) Reg.Set("COMMON", fnt, tex);//текстуры спрайтовых шрифтов (Resources/Fonts), их ждут тексты (WaitFntTexture)
+            }
             VideoMgr.GetInstance();
             InventoryMgr.GetInstance();
             Reg.Set("MANAGERS", "WindowMgr", WindowMgr.GetInstance());

@@ -75,7 +75,7 @@ public class DoGrassSwiming : Do
         currentVertices = _mesh.vertices;
 	}
 
-    void Update()
+    protected override void OnUpdate()
     {
 
         if (Time.time - locTimerC > 0.05f)
