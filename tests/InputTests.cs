@@ -229,11 +229,37 @@ public class InputTests : System.IDisposable
 	[Fact]
 	public void AClickOnAWindowsNonInteractiveSurfaceHidesTheThought()
 	{
+		// run in this process (InProcess) on the project: the bundle added as the host would, with its art Back (opaque)
 		NewProject("Load/Controls/Loc_026.xml", "Load/Bundles/Loc_026.assetbundle");
 		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_026");
-		var run = RunProject(false, "click MainMenu/Play", "wait 2", "click Loc_026/thinker", "click 800 600", "quit");
-		Assert.Contains("see Console/PlaneFieldUp", run["click Loc_026/thinker"]);
-		Assert.DoesNotContain("see Console/PlaneFieldUp", run["click 800 600"]);
+		string root = EngineHost.ProjectRoot;
+		EngineHost.ProjectRoot = project;
+		try
+		{
+			InProcess.Start(user, () =>
+			{
+				GameObject bundle = new GameObject("Loc_026");
+				GameObject back = Sprt.Create(new Vector3(512f, 384f, 900f), new Vector2(1024f, 768f));
+				back.name = "Back";
+				back.transform.parent = bundle.transform;
+				back.renderer.sharedMaterial.mainTexture = new Texture2D(64, 64, TextureFormat.ARGB32, false);   // blank: opaque white
+				EngineHost.AddAsset("Load/Bundles/Loc_026.assetbundle", bundle);
+			});
+			Vector3 seen;
+			InProcess.Click(GameObject.Find("MainMenu").transform.Find("Play").gameObject);
+			EngineHost.Run(2.5f);
+			InProcess.Click(GameObject.Find("Loc_026").transform.Find("thinker").gameObject);
+			EngineHost.Run(0.5f);
+			Assert.True(View.PointOf("Console/PlaneFieldUp", out seen));
+			InProcess.Click(new Vector3(800f, 600f, 0f));
+			EngineHost.Run(0.5f);
+			Assert.False(View.PointOf("Console/PlaneFieldUp", out seen));
+		}
+		finally
+		{
+			InProcess.Stop();
+			EngineHost.ProjectRoot = root;
+		}
 	}
 
 	[Fact]

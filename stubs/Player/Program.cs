@@ -10,7 +10,7 @@ using System.Globalization;
 using ObteRia;
 using UnityEngine;
 
-static class Program
+public static class Program
 {
 	const float Settle = 0.5f;   // game time run after each input line
 	const float Boot = 3f;       // game time run after the scene is opened
@@ -42,7 +42,7 @@ static class Program
 	}
 
 	// The first scene: the main object with the camera under it and the game's start component on it.
-	static void OpenFirstScene()
+	public static void OpenFirstScene()
 	{
 		EngineHost.Reset();
 		Screen.SetResolution(1024, 768, true);

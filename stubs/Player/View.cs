@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Text;
 using UnityEngine;
 
-static class View
+public static class View
 {
 	static readonly List<string> _log = new List<string>();
 

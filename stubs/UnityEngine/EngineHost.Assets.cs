@@ -31,8 +31,9 @@ namespace UnityEngine
 			set { _projectRoot = value; }
 		}
 
-		// An asset that Resources.Load returns for that path (before any file). A GameObject given here becomes a prefab
-		// (it and its children are marked as assets: out of the scene).
+		// An asset that Resources.Load returns for that path (before any file); under a bundle file's path relative to the
+		// project ("Load/Bundles/Loc_057.assetbundle"), that bundle's main asset (WWW.assetBundle). A GameObject given here
+		// becomes a prefab (it and its children are marked as assets: out of the scene).
 		public static void AddAsset(string resourcesPath, Object asset)
 		{
 			Resources.AddHostAsset(resourcesPath, asset);

@@ -70,6 +70,13 @@ namespace UnityEngine
 			foreach (Transform child in go.transform) MarkAsset(child.gameObject);
 		}
 
+		// The asset the host added under that path (also a bundle's, see WWW.assetBundle), or null.
+		internal static Object HostAsset(string path)
+		{
+			Object asset;
+			return hostAssets.TryGetValue(NormalizePath(path), out asset) ? asset : null;
+		}
+
 		internal static void ResetState()
 		{
 			hostAssets.Clear();
@@ -107,7 +114,6 @@ namespace UnityEngine
 	// The importer of placeholder files (by extension), shared by Resources and WWW.
 	//  .prefab / asset bundle: a GameObject asset named after the file; each non-blank line names a component class of its root
 	//     (a renderer gets a blank material, a mesh filter a blank mesh).
-	//     A line "<name> x y z width height" adds a child art sprite instead (see ArtChild).
 	//  .png .jpg .jpeg .tga: Texture2D, blank (opaque white); size from a PNG header, else 64x64.
 	//  .mat: Material (shader "Diffuse", white).  .guiskin: GUISkin.  .ttf .fontsettings: Font.
 	//  .ogg .wav: AudioClip; .ogv: MovieTexture (with its AudioClip). Length: the file's text if it is a number of seconds, else 1 s.
@@ -162,7 +168,6 @@ namespace UnityEngine
 			{
 				string line = raw.Trim();
 				if (line.Length == 0 || line == "Transform") continue;
-				if (ArtChild(go, line)) continue;
 				Component c = go.AddComponent(line);
 				if ((object)c == null) Debug.LogWarning("Prefab " + name + ": no component class '" + line + "'");
 				// a blank prefab's renderer has a blank material and its mesh filter a blank mesh (as the asset would have its own)
@@ -172,30 +177,6 @@ namespace UnityEngine
 				if ((object)mf != null && mf.sharedMesh == null) mf.sharedMesh = new Mesh { name = name };
 			}
 			return go;
-		}
-
-		// "<name> x y z width height": a child art sprite of the prefab/bundle at that local position, centred, with a blank
-		// textured material (the art a real bundle carries: planes whose texture the game reads, e.g. for alpha clicks)
-		static bool ArtChild(GameObject root, string line)
-		{
-			string[] p = line.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
-			var v = new float[5];
-			if (p.Length != 6) return false;
-			for (int i = 0; i < 5; i++)
-				if (!float.TryParse(p[i + 1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out v[i])) return false;
-			GameObject child = GameObject.CreateAsset(p[0]);
-			child.transform.parent = root.transform;
-			child.transform.localPosition = new Vector3(v[0], v[1], v[2]);
-			float w = v[3] * 0.5f, h = v[4] * 0.5f;
-			var mesh = new Mesh { name = p[0] };
-			mesh.vertices = new Vector3[] { new Vector3(-w, -h, 0f), new Vector3(w, -h, 0f), new Vector3(-w, h, 0f), new Vector3(w, h, 0f) };
-			mesh.uv = new Vector2[] { new Vector2(0f, 0f), new Vector2(1f, 0f), new Vector2(0f, 1f), new Vector2(1f, 1f) };
-			mesh.triangles = new int[] { 0, 2, 1, 2, 3, 1 };
-			mesh.RecalculateBounds();
-			child.AddComponent<MeshFilter>().sharedMesh = mesh;
-			var tex = new Texture2D(DefaultTextureSize, DefaultTextureSize) { name = p[0] };
-			child.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = p[0], mainTexture = tex };
-			return true;
 		}
 
 		internal static Texture2D Texture(byte[] bytes)

@@ -1,4 +1,6 @@
 // Stand-in for UnityEngine.WWW: reads file:// URLs synchronously (done at once); other URLs fail (no network, headless).
+// A bundle's main asset is the one the host added (EngineHost.AddAsset) under the bundle file's path relative to the project
+// ("Load/Bundles/Loc_057.assetbundle"), as Unity builds bundles from the project's prefabs; else the file read as a placeholder prefab.
 using System;
 using System.IO;
 
@@ -82,14 +84,18 @@ namespace UnityEngine
 			}
 		}
 
-		// The bundle file is read like a placeholder prefab: its main asset is that GameObject.
+		// The host's asset for this bundle file if it added one, else the file read like a placeholder prefab.
 		AssetBundle _bundle;
 		public AssetBundle assetBundle
 		{
 			get
 			{
 				if (_bytes == null) return null;
-				if (_bundle == null) _bundle = new AssetBundle(AssetImport.Prefab(_bytes, Name));
+				if (_bundle == null)
+				{
+					Object added = Resources.HostAsset(Path.GetRelativePath(EngineHost.ProjectRoot, FilePath(_url)));
+					_bundle = (object)added != null ? new AssetBundle(added, true) : new AssetBundle(AssetImport.Prefab(_bytes, Name), false);
+				}
 				return _bundle;
 			}
 		}
@@ -98,19 +104,22 @@ namespace UnityEngine
 	public sealed class AssetBundle : Object
 	{
 		Object _mainAsset;
+		readonly bool _hostAsset;
 
-		internal AssetBundle(Object mainAsset)
+		internal AssetBundle(Object mainAsset, bool hostAsset)
 		{
 			_mainAsset = mainAsset;
+			_hostAsset = hostAsset;
 			name = mainAsset.name;
 		}
 
 		public Object mainAsset { get { return _mainAsset; } }
 
-		// Objects loaded from the bundle are released too when unloadAllLoadedObjects (scene copies stay).
+		// Objects loaded from the bundle are released too when unloadAllLoadedObjects (scene copies stay); the host's asset
+		// stays, as the project's prefab the next load of the bundle gives again.
 		public void Unload(bool unloadAllLoadedObjects)
 		{
-			if (unloadAllLoadedObjects && (object)_mainAsset != null) Object.Destroy(_mainAsset);
+			if (unloadAllLoadedObjects && !_hostAsset && (object)_mainAsset != null) Object.Destroy(_mainAsset);
 			_mainAsset = null;
 		}
 	}
