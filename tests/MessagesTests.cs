@@ -47,6 +47,15 @@ public class MessagesTests
 		return h;
 	}
 
+	static void Merge(Hashtable into, Hashtable added)
+	{
+		foreach (DictionaryEntry e in added)
+		{
+			if (into[e.Key] is Hashtable && e.Value is Hashtable) Merge((Hashtable)into[e.Key], (Hashtable)e.Value);
+			else into[e.Key] = e.Value;
+		}
+	}
+
 	static Hashtable Control(string user, string name)
 	{
 		return (Hashtable)((Hashtable)Load(Saved(user, "MainMenu.xml"))["InterfaceControls"])[name];
@@ -108,6 +117,47 @@ public class MessagesTests
 			Assert.Contains("WINDOW: ProfileNew, SENDER: ProfileNew, ACTION: , EXECUTOR: ProfileNew, MSG: Log, PRMS: queued,", run["click MainMenu/C"]);
 			Hashtable queue = (Hashtable)Load(Saved(user, "Shared.xml"))["ProfileNew"];
 			Assert.Empty((ArrayList)queue["DoMessages"]);
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	// CallActionByObject and HintsEx need the gameplay: the item on the cursor comes from the HUD's inventory, the hint from
+	// its hint button; CheatsControlInit a window made after the editor's cheats are on (the menus are made at the start). Loc_001's saved config is its original with tests/data/messages/Loc_001.xml added.
+	[Fact]
+	public void AnItemUsedCallsItsOwnActionAndTheHintFliesToTheFirstExtraHintWhoseConditionsHold()
+	{
+		string user = NewUser();
+		try
+		{
+			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001");
+			Hashtable config = Load(Path.Combine(Path.GetDirectoryName(Data("Loc_001.xml")), "..", "..", "..", "Load", "Controls", "Loc_001.xml"));
+			Merge(config, Load(Data("Loc_001.xml")));
+			PList.Save(Saved(user, "Loc_001.xml"), config, false);
+			Hashtable key = new Hashtable { { "OrderNumber", 1 }, { "OneShot", true }, { "UseCount", 1 } }, coin = (Hashtable)key.Clone();
+			coin["OrderNumber"] = 2;
+			PList.Save(Saved(user, "Objects.xml"), new Hashtable { { "Enable", new Hashtable { { "Key", key }, { "Coin", coin } } }, { "OrderNumber", 2 } }, false);
+			var run = Play(user, "click MainMenu/Play", "wait 60", "click Console/border_Right/btn_Hint", "wait 1.5",
+				"click Console/border_Inv/btn_Unlock/btn_Active_Unlock", "wait 1.1", "click Console/border_Inv/Inventory1", "click Loc_001/chest");
+			// No rope held: the second place is taken; the hint is spent on it (no hint table of texts).
+			string hint = run["click Console/border_Right/btn_Hint"];
+			Assert.Contains("In window [Loc_001] hint №2.", hint);
+			Assert.DoesNotContain("hint №1", hint);
+			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 1.5"]);
+			Assert.DoesNotContain("see HintTable/", run["wait 1.5"]);
+			// The key, second in the chest's CheckObject, calls the second action.
+			Assert.Contains("see Console/Key", run["click Console/border_Inv/Inventory1"]);
+			string used = run["click Loc_001/chest"];
+			Assert.Contains("ACTION: ByKey, EXECUTOR: Loc_001, MSG: Log, PRMS: by-key,", used);
+			Assert.DoesNotContain("by-coin", used);
+			Assert.True(((Hashtable)Load(Saved(user, "Objects.xml"))["Disable"]).Contains("Key"));
+			Assert.DoesNotContain(run.Values, b => b.Contains("cheats-init"));
+
+			// In the editor, with the cheats switched on in the main menu, the location is made with its CheatsControlInit.
+			var editor = PlayerRun.RunWith("--editor", user, "key LeftControl+LeftAlt+Backspace", "click MainMenu/Play", "quit");
+			Assert.Contains("ACTION: CheatsControlInit, EXECUTOR: Loc_001, MSG: Log, PRMS: cheats-init,", editor["click MainMenu/Play"]);
 		}
 		finally
 		{
@@ -298,8 +348,14 @@ public class MessagesTests
 		try
 		{
 			// First start only: the config's own actions; SaveLocationConfig saves the window (with the controls' defaults).
-			var first = Run(user, "Rest.xml");
+			// In the editor, Ctrl+Alt+Backspace switches the cheats (on by SetConfig) off and on again.
+			Setup(user, "Rest.xml");
+			string[] keys = { "key LeftControl+LeftAlt+Backspace", "key leftcontrol+leftalt+backspace" };
+			var first = PlayerRun.RunWith("--editor", user, keys[0], keys[1], "quit");
 			string start = first["start"];
+			Assert.Equal(1, Logged(first[keys[0]], "cheats-off"));
+			Assert.Equal(0, Logged(first[keys[0]], "cheats-on"));
+			Assert.Equal(1, Logged(first[keys[1]], "cheats-on"));
 			Assert.EndsWith("\"Tester\"", See(start, "Helpers/textPlayer"));   // PlugComponent MainMenuActions, its SetWelcomePlayer
 			Assert.Equal(1, Logged(start, "cheats-init"));                       // SetConfig set the cheat mode before it
 			Assert.Equal(1, Logged(start, "hello"));
