@@ -329,12 +329,12 @@ public class InputTests : System.IDisposable
 	}
 
 	[Fact]
-	public void TheTextsEditorAddsTheWindowsControlsSavesTheTextsAndExportsThemAsCsv()
+	public void TheTextsEditorAddsTheWindowsControlsTakesAnEditSavesTheTextsAndExportsThemAsCsv()
 	{
 		NewProject();
 		PlayerRun.NewProfile(user, "FirstRun", false);
 		var run = RunProject(true, "key BackQuote", "gui 50.00", "gui Texts", "gui MainMenu", "gui Add controls from current window",
-			"gui Save", "gui Export", "quit");
+			"gui textPlayer = Gamer", "gui Save", "gui Export", "quit");
 		Assert.Contains("gui Window: Texts", run["gui Texts"]);
 		Assert.Contains("gui Label: textPlayer", run["gui MainMenu"]);
 		Assert.Contains("gui Label: Play", run["gui Add controls from current window"]);
@@ -342,10 +342,10 @@ public class InputTests : System.IDisposable
 		string lang = Path.Combine(project, "Load", "Language", "English");
 		Assert.Equal(string.Empty, PList.Load(Path.Combine(lang, "Texts.xml"), texts));
 		Assert.Equal("Play", ((Hashtable)texts["MainMenu"])["Play"]);
-		Assert.Equal("Player", ((Hashtable)texts["MainMenu"])["textPlayer"]);
+		Assert.Equal("Gamer", ((Hashtable)texts["MainMenu"])["textPlayer"]);
 		string csv = File.ReadAllText(Path.Combine(lang, "Texts.csv"));
 		Assert.Contains("\"MainMenu\";\"Play\";\"Play\"\r\n", csv);
-		Assert.Contains("\"MainMenu\";\"textPlayer\";\"Player\"\r\n", csv);
+		Assert.Contains("\"MainMenu\";\"textPlayer\";\"Gamer\"\r\n", csv);
 	}
 
 	// ---- in the test's own process: the allow list (its only sender, the tip, has it cleared by the end of the tip

@@ -4,7 +4,7 @@
 // -projectPath <dir> gives the project folder (holding Load/ and Resources/), as the editor's own argument does.
 // Commands (README, "Start"):
 //   click <path> | click <x> <y>     drag <x1> <y1> <x2> <y2>     key <KeyCode>[+<KeyCode>...]     type <text> (\n Enter, \b Backspace)
-//   gui <label>                      wait <seconds>               quit              # comment
+//   gui <label> | gui <label> = <text>   wait <seconds>               quit              # comment
 using System;
 using System.Globalization;
 using ObteRia;
@@ -110,7 +110,9 @@ public static class Program
 				EngineHost.TypeText(arg.Replace("\\n", "\n").Replace("\\b", "\b")); EngineHost.Step(1);
 				break;
 			case "gui":
-				EngineHost.ClickGUI(arg); EngineHost.Step(2);
+				int eq = arg.IndexOf(" = ");   // gui <label> = <text>: typed into the text field of that label
+				if (eq >= 0) EngineHost.TypeGUI(arg.Substring(0, eq), arg.Substring(eq + 3)); else EngineHost.ClickGUI(arg);
+				EngineHost.Step(2);
 				break;
 			default:
 				error = "unknown command '" + cmd + "'";

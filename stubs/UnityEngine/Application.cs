@@ -50,11 +50,5 @@ namespace UnityEngine
 		{
 			ints[key] = value;
 		}
-
-		public static int GetInt(string key, int defaultValue)
-		{
-			int v;
-			return ints.TryGetValue(key, out v) ? v : defaultValue;
-		}
 	}
 }

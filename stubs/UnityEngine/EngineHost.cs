@@ -33,13 +33,6 @@ namespace UnityEngine
 
 		// ---- host entry ----
 
-		// Fixed game-time step per frame (Time.deltaTime).
-		public static float FrameTime
-		{
-			get { return _frameTime; }
-			set { _frameTime = value; }
-		}
-
 		// Empties the scene (no messages) and resets time, input, pending destroys and coroutines.
 		public static void Reset()
 		{
@@ -72,7 +65,6 @@ namespace UnityEngine
 		// Runs frames until that much game time has passed.
 		public static void Run(float seconds)
 		{
-			if (_frameTime <= 0f) throw new InvalidOperationException("FrameTime must be positive.");
 			double end = Time.now + seconds;
 			while (Time.now + 1e-7 < end) Frame();
 		}

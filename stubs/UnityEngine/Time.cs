@@ -1,4 +1,4 @@
-// Stand-in for Unity 4's Time: a fixed game-time step per frame (EngineHost.FrameTime), so runs repeat.
+// Stand-in for Unity 4's Time: a fixed game-time step per frame (0.02 s), so runs repeat.
 namespace UnityEngine
 {
 	public static class Time

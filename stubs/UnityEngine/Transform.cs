@@ -98,8 +98,6 @@ namespace UnityEngine
 
 		internal Matrix4x4 worldToLocalMatrix { get { return localToWorldMatrix.inverse; } }
 
-		internal Vector3 TransformPoint(Vector3 p) { return localToWorldMatrix.MultiplyPoint3x4(p); }
-
 		public Vector3 InverseTransformPoint(Vector3 position) { return worldToLocalMatrix.MultiplyPoint3x4(position); }
 
 		// ---- position ----
