@@ -104,19 +104,10 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Texture2D art = new Texture2D(8, 8, TextureFormat.ARGB32, false);
 		GameObject wnd = Start("Do.xml", () =>
 		{
-			// the main menu's art: a textured sprite; the location label with its border and helpers; the block text
+			// the main menu's art: a textured sprite
 			GameObject menu = new GameObject("MainMenu");
 			Sprite("TexScroll", menu, 940f, 100f).renderer.material.mainTexture = art;
 			EngineHost.AddAsset("Menu/Prefabs/MainMenu", menu);
-			GameObject label = new GameObject("LocLabel");
-			Sprite("border", label, 0f, 0f);
-			new GameObject("Helpers").transform.parent = label.transform;
-			EngineHost.AddAsset("Menu/Prefabs/LocLabel", label);
-			GameObject text = new GameObject("BlockText");
-			text.AddComponent<MeshFilter>();
-			text.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "FontMaterial1" };
-			text.AddComponent<SpriteTextMesh>();
-			EngineHost.AddAsset("Texts/BlockText", text);
 		});
 		Assert.Equal("", Errors());
 		Func<string, GameObject> obj = n => wnd.transform.Find(n).gameObject;

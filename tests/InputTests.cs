@@ -159,6 +159,28 @@ public class InputTests : System.IDisposable
 	}
 
 	[Fact]
+	public void AWindowedScreenIsKeptAtTheNextStart()
+	{
+		// the player reopens in the screen mode it quit in (Unity's prefs), so the game reads no Alt+Enter into the start
+		PlayerRun.NewProfile(user);
+		PlayerRun.Run(user, "key LeftAlt+Return", "quit");
+		var run = PlayerRun.Run(user, "quit");
+		Assert.Contains("see MainMenu/Play at 400,344", run["start"]);
+		Assert.DoesNotContain("Alt+Enter hooked", run["start"]);
+	}
+
+	[Fact]
+	public void AButtonUnderTheMouseShowsTheHandCursor_TheDefaultOneWithTheCustomCursorOff()
+	{
+		// the cursors of Load/Cursors given to the native plug-in, which shows the one the game sets
+		PlayerRun.NewProfile(user);
+		var run = PlayerRun.Run(user, "click MainMenu/Options", "click Options/CustomCursor", "click Options/Ok", "click 512 300", "quit");
+		Assert.Contains("cursor Hand", run["click MainMenu/Options"]);
+		Assert.Contains("cursor Default", run["click Options/CustomCursor"]);
+		Assert.Contains("cursor Default", run["click 512 300"]);   // MainMenu/Options again
+	}
+
+	[Fact]
 	public void AMenuButtonPressedOnTheWayInIsEnteredAndPressedAtOnce()
 	{
 		var run = RunMenu("MainMenuControls.xml", "drag 40 500 150 500", "quit");

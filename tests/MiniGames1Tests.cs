@@ -1,11 +1,9 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using ObteRia;
-using UnityEngine;
 using Xunit;
 
 // Mini-games, part 1 (issue 12): each game played from its window through the real moves (clicks and drags) to its
@@ -17,13 +15,11 @@ public class MiniGames1Tests
 	{
 		public Dictionary<string, string> Blocks;
 		public Hashtable Config, Player, Shared;
-		public List<string> Exceptions = new List<string>();   // logged during an in-process run
 		public Hashtable MiniGame { get { return (Hashtable)((Hashtable)Config["Saved"])["MiniGame"]; } }
 	}
 
-	// A player who got as far as the window: Play shows it, then the moves are played; by the player, or in this process
-	// (InProcess) when bundle adds the window's bundle art as the host would.
-	static Played Play(string window, IEnumerable<string> moves, Action<string> beforeRun = null, Action bundle = null)
+	// A player who got as far as the window: Play shows it, then the moves are played.
+	static Played Play(string window, IEnumerable<string> moves, Action<string> beforeRun = null)
 	{
 		string user = Path.Combine(Path.GetTempPath(), "ObteRiaMG1" + Path.GetRandomFileName());
 		Directory.CreateDirectory(user);
@@ -36,8 +32,7 @@ public class MiniGames1Tests
 			lines.AddRange(moves);
 			lines.Add("wait 3");
 			lines.Add("quit");
-			var played = new Played();
-			played.Blocks = bundle == null ? PlayerRun.Run(user, lines.ToArray()) : RunInProcess(user, bundle, lines, played.Exceptions);
+			var played = new Played { Blocks = PlayerRun.Run(user, lines.ToArray()) };
 			Assert.Contains("see " + window + "/", played.Blocks["wait 2"]);
 			played.Config = Load(Path.Combine(players, "1", window + ".xml"));
 			played.Shared = Load(Path.Combine(players, "1", "Shared.xml"));
@@ -47,39 +42,6 @@ public class MiniGames1Tests
 		finally
 		{
 			Directory.Delete(user, true);
-		}
-	}
-
-	// The player's lines played here as the player plays them (a path clicked at the point where it is seen, then the
-	// player's 0.5 s); each block is what the player prints after the line; the exceptions logged are kept.
-	static Dictionary<string, string> RunInProcess(string user, Action bundle, List<string> lines, List<string> exceptions)
-	{
-		var blocks = new Dictionary<string, string>();
-		Action<string, string> onLog = (kind, message) => { if (kind == "Exception") exceptions.Add(message); };
-		TextWriter stdout = Console.Out;
-		EngineHost.Logged += onLog;
-		try
-		{
-			InProcess.Start(user, bundle);
-			foreach (string line in lines.TakeWhile(l => l != "quit"))
-			{
-				string[] a = line.Split(' ');
-				Vector3 point;
-				if (a[0] == "wait") EngineHost.Run(float.Parse(a[1], CultureInfo.InvariantCulture));
-				else { Assert.True(View.PointOf(a[1], out point), line); InProcess.Click(point); EngineHost.Run(0.5f); }
-				var printed = new StringWriter();
-				Console.SetOut(printed);
-				View.Print(line);
-				Console.SetOut(stdout);
-				blocks[line] = printed.ToString();
-			}
-			return blocks;
-		}
-		finally
-		{
-			Console.SetOut(stdout);
-			EngineHost.Logged -= onLog;
-			InProcess.Stop();
 		}
 	}
 
@@ -149,22 +111,14 @@ public class MiniGames1Tests
 	[Fact]
 	public void Loc015_CoinsTiltedIntoTheHoleOnThreeLevels()
 	{
-		// played here: its bundle's drum art scroll3, whose texture the drums roll over, added as the host would
 		var p = AssertSolved(Play("Loc_015", new[] {
 			"click Loc_015/Handle", "wait 8",
 			"click Loc_015/DownBtn", "wait 1.5", "click Loc_015/TopBtn", "wait 8",
 			"click Loc_015/LeftBtn", "wait 1.5", "click Loc_015/RightBtn", "wait 8",
-			"click Loc_015/DownBtn", "wait 1.5", "click Loc_015/DownBtn", "wait 6" }, null, () =>
-		{
-			GameObject bundle = new GameObject("Loc_015");
-			GameObject scroll = Sprt.Create(new Vector3(520f, 185f, 850f), new Vector2(440f, 70f));
-			scroll.name = "scroll3";
-			scroll.transform.parent = bundle.transform;
-			scroll.renderer.sharedMaterial.mainTexture = new Texture2D(64, 64, TextureFormat.ARGB32, false);   // blank: opaque white
-			EngineHost.AddAsset("Load/Bundles/Loc_015.assetbundle", bundle);
-		}), "Loc_015");
+			"click Loc_015/DownBtn", "wait 1.5", "click Loc_015/DownBtn", "wait 6" }), "Loc_015");
 		Assert.Equal(0, (int)p.MiniGame["CurLevel"]);   // its final move rolls the drum back to 0
-		Assert.Empty(p.Exceptions);
+		Assert.Contains("see Loc_015/Sprite at 520,185", p.Blocks["wait 2"]);   // a drum, over the drum art scroll3
+		Assert.DoesNotContain(p.Blocks.Values, b => b.Contains("log Exception"));
 	}
 
 	[Fact]

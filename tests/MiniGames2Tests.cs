@@ -1,11 +1,8 @@
-using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using ObteRia;
-using UnityEngine;
 using Xunit;
 
 // Mini-games, part 2 (issue 13): each game played from its window through the real moves to its solved state.
@@ -26,21 +23,16 @@ public class MiniGames2Tests
 			lines.Add("quit");
 			var run = PlayerRun.Run(user, lines.ToArray());
 			Assert.Contains("see " + window + "/", run["wait 2"]);
-			var saved = Saved(user, window);
-			return (run, saved.miniGame, saved.shared, saved.player);
+
+			string players = Directory.GetDirectories(user, "Players", SearchOption.AllDirectories)[0];
+			var config = Load(Path.Combine(players, "1", window + ".xml"));
+			var miniGame = (Hashtable)((Hashtable)config["Saved"])["MiniGame"];
+			return (run, miniGame, Load(Path.Combine(players, "1", "Shared.xml")), Load(Directory.GetFiles(players, "_1_*.xml")[0]));
 		}
 		finally
 		{
 			Directory.Delete(user, true);
 		}
-	}
-
-	static (Hashtable miniGame, Hashtable shared, Hashtable player) Saved(string user, string window)
-	{
-		string players = Directory.GetDirectories(user, "Players", SearchOption.AllDirectories)[0];
-		var config = Load(Path.Combine(players, "1", window + ".xml"));
-		var miniGame = (Hashtable)((Hashtable)config["Saved"])["MiniGame"];
-		return (miniGame, Load(Path.Combine(players, "1", "Shared.xml")), Load(Directory.GetFiles(players, "_1_*.xml")[0]));
 	}
 
 	// A solved game leaves Solved (not skipped) in its config, has run its LocationSolved action (which puts "<window>Solved"
@@ -48,64 +40,13 @@ public class MiniGames2Tests
 	static Hashtable Solve(string window, string parent, IEnumerable<string> moves)
 	{
 		var r = Play(window, moves);
-		Solved(window, parent, (r.miniGame, r.shared, r.player));
-		return r.miniGame;
-	}
-
-	static void Solved(string window, string parent, (Hashtable miniGame, Hashtable shared, Hashtable player) r)
-	{
 		Assert.True((bool)r.miniGame["Solved"]);
 		Assert.False((bool)r.miniGame["Skiped"]);
 		Assert.True(((Hashtable)r.shared[parent]).Contains(window + "Solved"));
 		var minigames = r.player["Minigames"] as ArrayList;
 		if (window.Contains("zoom")) Assert.True(minigames == null || !minigames.Contains(window));
 		else Assert.Contains(window, minigames.Cast<string>());
-	}
-
-	// Loc_057 played in this process (InProcess), reached as the saved LastWindow: its bundle added as the host would, its
-	// red and blue planes art whose texture the game reads (a chip is kept only over an opaque pixel of its plane); then the
-	// moves by the mouse: a chip's name clicks it, "x y" clicks that point (each followed by the player's 0.5 s), "wait s".
-	// look sees the window after the last 4 s; returns what the game saved.
-	static (Hashtable miniGame, Hashtable shared, Hashtable player) Play057(IEnumerable<string> moves, Action<Transform> look = null)
-	{
-		string user = Path.Combine(Path.GetTempPath(), "ObteRiaMG2" + Path.GetRandomFileName());
-		Directory.CreateDirectory(user);
-		try
-		{
-			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_057");
-			InProcess.Start(user, () =>
-			{
-				GameObject bundle = new GameObject("Loc_057");
-				foreach (var plane in new[] { ("RedPlane", 290f), ("BluePlane", 730f) })
-				{
-					GameObject art = Sprt.Create(new Vector3(plane.Item2, 400f, 600f), new Vector2(380f, 500f));
-					art.name = plane.Item1;
-					art.transform.parent = bundle.transform;
-					art.renderer.sharedMaterial.mainTexture = new Texture2D(64, 64, TextureFormat.ARGB32, false);   // blank: opaque white
-				}
-				EngineHost.AddAsset("Load/Bundles/Loc_057.assetbundle", bundle);
-			});
-			InProcess.Click(GameObject.Find("MainMenu").transform.Find("Play").gameObject);
-			EngineHost.Run(2.5f);
-			Assert.NotNull(GameObject.Find("Loc_057"));
-			Transform wnd = GameObject.Find("Loc_057").transform;
-			foreach (string m in moves)
-			{
-				string[] p = m.Split(' ');
-				if (p[0] == "wait") { EngineHost.Run(float.Parse(p[1], CultureInfo.InvariantCulture)); continue; }
-				if (p.Length == 1) InProcess.Click(wnd.Find(p[0]).gameObject);
-				else InProcess.Click(new Vector3(float.Parse(p[0], CultureInfo.InvariantCulture), float.Parse(p[1], CultureInfo.InvariantCulture), 0f));
-				EngineHost.Run(0.5f);
-			}
-			EngineHost.Run(4f);
-			if (look != null) look(wnd);
-			return Saved(user, "Loc_057");
-		}
-		finally
-		{
-			InProcess.Stop();
-			Directory.Delete(user, true);
-		}
+		return r.miniGame;
 	}
 
 	static Hashtable Load(string file)
@@ -217,13 +158,12 @@ public class MiniGames2Tests
 		var moves = new List<string>();
 		foreach (string m in "Red3 160 280|Energy1 200 360|Red4 320 280|Red1 160 540|Red2 320 540|Red5 440 410|Energy2 440 330|Double 880 410|Blue1 600 540|Blue2 760 540|Blue3 600 280|Blue4 760 280".Split('|'))
 		{
-			int sp = m.IndexOf(' ');
-			moves.Add(m.Substring(0, sp));
-			moves.Add(m.Substring(sp + 1));
+			string[] p = m.Split(' ');
+			moves.Add("click Loc_057/" + p[0]);
+			moves.Add("click " + p[1] + " " + p[2]);
 		}
-		var saved = Play057(moves);
-		Solved("Loc_057", "Loc_058", saved);
-		Assert.Equal("880, 410, 0", ((ArrayList)saved.miniGame["ChipsCurrPos"])[9]);
+		var saved = Solve("Loc_057", "Loc_058", moves);
+		Assert.Equal("880, 410, 0", ((ArrayList)saved["ChipsCurrPos"])[9]);
 	}
 
 	// The rules the wins rest on: a wrong code, refused placements and moves.
@@ -245,13 +185,12 @@ public class MiniGames2Tests
 	public void Loc057_ChipsOffTheirPlaneOrOnATerminalGoBackToTheTray()
 	{
 		// blue on the red plane, red on the blue plane, red on its plane but on terminal g10: refused; Double on the red plane: kept
-		Vector3 blue1 = Vector3.zero;
-		var r = Play057(new[] {
-			"Blue1", "160 540", "wait 0.5", "Red1", "600 540", "wait 0.5", "Red2", "245 545", "wait 0.5", "Double", "160 540" },
-			wnd => blue1 = Camera.main.WorldToScreenPoint(wnd.Find("Blue1").renderer.bounds.center));
+		var r = Play("Loc_057", new[] {
+			"click Loc_057/Blue1", "click 160 540", "wait 0.5", "click Loc_057/Red1", "click 600 540", "wait 0.5",
+			"click Loc_057/Red2", "click 245 545", "wait 0.5", "click Loc_057/Double", "click 160 540" });
 		var pos = (ArrayList)r.miniGame["ChipsCurrPos"];
 		Assert.Equal(new object[] { "985, 150, 400", "985, 330, 400", "985, 375, 400", "160, 540, 0" }, new[] { pos[0], pos[4], pos[5], pos[9] });
-		Assert.Equal(new Vector2(985f, 150f), new Vector2(Mathf.Round(blue1.x), Mathf.Round(blue1.y)));
+		Assert.Contains("see Loc_057/Blue1 at 985,150", r.run["wait 4"]);
 		Assert.False((bool)r.miniGame["Solved"]);
 	}
 

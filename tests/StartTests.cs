@@ -34,6 +34,24 @@ public class StartTests
 	}
 
 	[Fact]
+	public void TheConsoleTextsHaveTheirFontTexture()
+	{
+		string user = Path.Combine(Path.GetTempPath(), "ObteRiaStart" + Path.GetRandomFileName());
+		Directory.CreateDirectory(user);
+		try
+		{
+			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001");
+			var run = PlayerRun.Run(user, "click MainMenu/Play", "quit");
+			Assert.Contains("see Console/", run["click MainMenu/Play"]);
+			Assert.DoesNotContain("Not found Texture for Material", run["click MainMenu/Play"]);
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	[Fact]
 	public void PlayGoesToTheSavedLastWindow()
 	{
 		string user = Path.Combine(Path.GetTempPath(), "ObteRiaStart" + Path.GetRandomFileName());

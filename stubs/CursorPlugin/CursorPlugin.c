@@ -16,3 +16,9 @@ void SetCurrentCursor(int id)
 {
     if (id >= 0 && id < MAX_CURSORS && paths[id][0]) current = id;
 }
+
+/* The path of the cursor shown (what the player sees), or none before one is set. */
+const char *CurrentCursor(void)
+{
+    return current >= 0 ? paths[current] : 0;
+}

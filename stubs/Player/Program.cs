@@ -4,9 +4,12 @@
 // -projectPath <dir> gives the project folder (holding Load/ and Resources/), as the editor's own argument does.
 // Commands (README, "Start"):
 //   click <path> | click <x> <y>     drag <x1> <y1> <x2> <y2>     key <KeyCode>[+<KeyCode>...]     type <text> (\n Enter, \b Backspace)
-//   gui <label> | gui <label> = <text>   wait <seconds>               quit              # comment
+//   gui <label> | gui <label> = <text>   wait <seconds>               quit     (a line starting with # is a comment)
 using System;
 using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
 using ObteRia;
 using UnityEngine;
 
@@ -24,7 +27,7 @@ public static class Program
 		OpenFirstScene();
 		EngineHost.Run(Boot);
 		View.Print("start");
-		if (EngineHost.QuitRequested) return 0;
+		if (EngineHost.QuitRequested) return Quit();
 
 		string line;
 		while ((line = Console.In.ReadLine()) != null)
@@ -38,21 +41,47 @@ public static class Program
 			if (error == null) View.Print(line);
 			if (EngineHost.QuitRequested) break;
 		}
+		return Quit();
+	}
+
+	// Unity's player keeps the screen mode in its prefs (here in the user folder) when it quits, and opens in it the next
+	// time; the first time full screen, 1024x768. The editor's play mode keeps none.
+	static readonly string[] ScreenPrefs = { "Screenmanager Is Fullscreen mode", "Screenmanager Resolution Width", "Screenmanager Resolution Height" };
+
+	static string PrefsFile()
+	{
+		return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "ObteRia", "prefs");
+	}
+
+	static void OpenScreen()
+	{
+		int[] mode = { 1, 1024, 768 };
+		if (!EngineHost.IsEditor && File.Exists(PrefsFile()))
+			foreach (XElement pref in XElement.Load(PrefsFile()).Elements("pref"))
+			{
+				int i = Array.IndexOf(ScreenPrefs, (string)pref.Attribute("name"));
+				if (i >= 0) mode[i] = (int)pref;
+			}
+		Screen.SetResolution(mode[1], mode[2], mode[0] != 0);
+	}
+
+	static int Quit()
+	{
+		if (EngineHost.IsEditor) return 0;
+		int[] mode = { Screen.fullScreen ? 1 : 0, Screen.width, Screen.height };
+		Directory.CreateDirectory(Path.GetDirectoryName(PrefsFile()));
+		new XElement("unity_prefs", new XAttribute("version_major", 1), new XAttribute("version_minor", 1),
+			ScreenPrefs.Select((name, i) => new XElement("pref", new XAttribute("name", name), new XAttribute("type", "int"), mode[i]))).Save(PrefsFile());
 		return 0;
 	}
 
-	// The first scene: the main object with the camera under it and the game's start component on it.
+	// The first scene, on the screen the last run left, with the art the host adds (Art.cs): the main object with the
+	// camera under it and the game's start component on it.
 	public static void OpenFirstScene()
 	{
 		EngineHost.Reset();
-		Screen.SetResolution(1024, 768, true);
-		// The game's sprite-text prefab (Resources "Texts/CreateText") as the editor imports it: with its font material,
-		// which a placeholder prefab file can't hold.
-		GameObject text = new GameObject("CreateText");
-		text.AddComponent<MeshFilter>();
-		text.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "FontMaterial1" };
-		text.AddComponent<SpriteTextMesh>();
-		EngineHost.AddAsset("Texts/CreateText", text);
+		OpenScreen();
+		Art.Add();
 
 		GameObject main = new GameObject("Main Object");
 		GameObject camera = new GameObject("Camera");

@@ -1,14 +1,19 @@
 // Stand-in for the screen of Unity's player: what the player would see, as text. An object is seen when its renderer
-// draws a mesh inside the camera's view and is not faded out; it can be clicked when a ray from the camera through its
-// point hits its collider. The game's log since the last line is printed under it.
+// draws a mesh inside the camera's view and is not faded out; it can be clicked when a ray from the camera
+// through its point hits its collider. The cursor is the one the native cursor plug-in shows. The game's log since the
+// last line is printed under it.
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Text;
 using UnityEngine;
 
 public static class View
 {
 	static readonly List<string> _log = new List<string>();
+
+	[DllImport("CursorPlugin")]
+	static extern IntPtr CurrentCursor();
 
 	public static void Listen()
 	{
@@ -33,6 +38,8 @@ public static class View
 		}
 		seen.Sort(StringComparer.Ordinal);
 		foreach (string s in seen) sb.Append(s).Append('\n');
+		IntPtr cursor = CurrentCursor();   // the hardware cursor the plug-in shows
+		if (cursor != IntPtr.Zero) sb.Append("  cursor ").Append(System.IO.Path.GetFileNameWithoutExtension(Marshal.PtrToStringAnsi(cursor))).Append('\n');
 		foreach (string c in EngineHost.GUIControls) sb.Append("  gui ").Append(c).Append('\n');
 		foreach (string l in _log) sb.Append("  log ").Append(l.Replace("\n", "\n      ")).Append('\n');
 		_log.Clear();

@@ -120,10 +120,10 @@ namespace UnityEngine
 			_fullScreen = fullscreen;
 		}
 
-		// The display's resolution (headless: the screen's).
+		// The display's resolution: full screen the screen's, in a window the desktop's (headless: the default screen's).
 		public static Resolution currentResolution
 		{
-			get { return new Resolution { width = _width, height = _height, refreshRate = 60 }; }
+			get { return new Resolution { width = _fullScreen ? _width : DefaultWidth, height = _fullScreen ? _height : DefaultHeight, refreshRate = 60 }; }
 		}
 
 		internal static void ResetState()
