@@ -188,6 +188,7 @@ public class MiniGames2Tests
 		var r = Play("Loc_057", new[] {
 			"click Loc_057/Blue1", "click 160 540", "wait 0.5", "click Loc_057/Red1", "click 600 540", "wait 0.5",
 			"click Loc_057/Red2", "click 245 545", "wait 0.5", "click Loc_057/Double", "click 160 540" });
+		Assert.DoesNotContain("/bolts_pool/", r.run["wait 2"]);   // no chip in the tray reaches a terminal
 		var pos = (ArrayList)r.miniGame["ChipsCurrPos"];
 		Assert.Equal(new object[] { "985, 150, 400", "985, 330, 400", "985, 375, 400", "160, 540, 0" }, new[] { pos[0], pos[4], pos[5], pos[9] });
 		Assert.Contains("see Loc_057/Blue1 at 985,150", r.run["wait 4"]);

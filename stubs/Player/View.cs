@@ -1,5 +1,5 @@
 // Stand-in for the screen of Unity's player: what the player would see, as text. An object is seen when its renderer
-// draws a mesh inside the camera's view and is not faded out; it can be clicked when a ray from the camera
+// draws a mesh or a line inside the camera's view and is not faded out; it can be clicked when a ray from the camera
 // through its point hits its collider. The cursor is the one the native cursor plug-in shows. The game's log since the
 // last line is printed under it.
 using System;
@@ -68,10 +68,10 @@ public static class View
 		}
 		Renderer r = go.renderer;
 		MeshFilter mf = go.GetComponent<MeshFilter>();
-		if (r == null || !r.enabled || mf == null || mf.sharedMesh == null || mf.sharedMesh.vertexCount == 0) return false;
+		if (r == null || !r.enabled || !(r is LineRenderer) && (mf == null || mf.sharedMesh == null || mf.sharedMesh.vertexCount == 0)) return false;
 		Material m = r.sharedMaterial;
 		if (m != null && m.color.a <= 0.01f) return false;
-		Color[] colors = mf.sharedMesh.colors;
+		Color[] colors = mf != null ? mf.sharedMesh.colors : null;
 		if (colors != null && colors.Length > 0)
 		{
 			bool any = false;
