@@ -146,6 +146,7 @@ public class ProfilesActions : MonoBehaviour
 		{
 			yield return null;
 		}
+		WindowMgr.UnloadLocations();
 		if (delete)
 			Plr.Delete(index);
 		else
