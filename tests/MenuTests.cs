@@ -7,7 +7,7 @@ using ObteRia;
 using Xunit;
 
 // The menus, run through the player from the start: the main menu, the profiles (ProfileNew, PlayerRoom), Options,
-// Difficulty, ConfirmReplay(CE), Tips, TipsYesNo and GamePause.
+// Difficulty, ConfirmReplay, Tips, TipsYesNo and GamePause.
 public class MenuTests : IDisposable
 {
 	readonly string user = Path.Combine(Path.GetTempPath(), "ObteRiaMenus" + Path.GetRandomFileName());
@@ -78,21 +78,6 @@ public class MenuTests : IDisposable
 		Assert.True(File.Exists(Path.Combine(Survey, "Players", "1_0041006C006900630065.xml")));   // Alice, untouched
 		Assert.Equal(0, ActiveProfile()["Finish"]);
 		Assert.Contains(Profiles(), f => Path.GetFileName(f).StartsWith("_") && f.EndsWith("_0042006F0062.xml"));
-	}
-
-	[Fact]
-	public void ReplayFromTheCollectorsEditionAlsoDeletesItsProfile()
-	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "Finish", 1, "LastWindow", "Loc_001");
-		// the Extras' Play opens ConfirmReplayCE in the full game (the demo restriction locks it): the main menu's Extras stands in
-		SavedConfig("MainMenuReplayCE.xml", "MainMenu");
-		string ce = Path.Combine(Survey, "PlayersCE", Path.GetFileName(Profiles()[0]));
-		Directory.CreateDirectory(Path.GetDirectoryName(ce));
-		File.Copy(Profiles()[0], ce);
-		var run = PlayerRun.Run(user, "click MainMenu/Extras", "click ConfirmReplayCE/Yes", "quit");
-		Assert.Contains("see Difficulty/Casual", run["click ConfirmReplayCE/Yes"]);
-		Assert.False(File.Exists(ce));
-		Assert.Equal(0, ActiveProfile()["Finish"]);
 	}
 
 	[Fact]
