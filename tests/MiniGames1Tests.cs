@@ -301,7 +301,7 @@ public class MiniGames1Tests
 		Assert.Contains("see Loc_025/ballRotate at 109,258", p.Blocks["wait 5"]);   // back at the start
 		Assert.Contains("see Loc_025/StartGo at 60,258 [click]", p.Blocks["wait 5"]);
 		Assert.False(p.Shared.Contains("GameMap"));   // no LocationSolved
-		Assert.False(p.Player.Contains("Minigames"));
+		Assert.Empty((ArrayList)p.Player["Minigames"]);
 	}
 
 	[Fact]
