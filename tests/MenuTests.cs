@@ -146,6 +146,16 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void DeletingTheActiveProfileMakesTheOtherActiveAndLogsNoError()
+	{
+		// the options, once shown, stay loaded with their config in the active profile's folder
+		var run = PlayerRun.Run(user, "type Alice\\n", "click MainMenu/Profiles", "click PlayerRoom/New", "type \\bBob\\n",
+			"click MainMenu/Options", "click Options/Ok", "click MainMenu/Profiles", "click PlayerRoom/Delete", "quit");
+		Assert.Matches("see MainMenu/Helpers/textPlayer at \\S+ \"Alice\"", run["click PlayerRoom/Delete"]);
+		Assert.DoesNotContain("log Error", run["click PlayerRoom/Delete"]);
+	}
+
+	[Fact]
 	public void AnAchievementEarnedIsShownOnThePlayerRoomWallOfItsPlayerOnly()
 	{
 		PlayerRun.NewProfile(user);
