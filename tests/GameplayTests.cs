@@ -150,6 +150,7 @@ public class GameplayTests
 			Assert.Contains("see Console/border_HO/textCount at 512,92 \"3\"", shown);
 			foreach (string item in new[] { "\"Cup\"", "\"Book\"", "\"Apple\"" }) Assert.Contains(item, shown);
 			Assert.DoesNotContain("\"Vase\"", shown);
+			Assert.DoesNotContain("\"Sprite text\"", shown);   // the list's unused lines are blank
 			// a click beside the objects (difficulty 1) closes the input a while: the cup is not taken
 			Assert.Contains("see Loc_003/cup", run["wait 3.1"]);
 			Assert.Contains("\"3\"", run["wait 3.1"]);
@@ -260,6 +261,7 @@ public class GameplayTests
 			string back = run["wait 1.3"];
 			Assert.DoesNotContain("see Loc_001dlg/", back);
 			Assert.DoesNotContain("see Console/NextDialogue", back);
+			Assert.DoesNotContain("textDlgSkip", back);   // the skip's label goes with its button
 			Assert.Contains("see Loc_001/stranger", back);
 			Assert.Contains("see Console/border_Inv at", back);
 			// a zoom with no HUD: the side borders slide out, and back in on return

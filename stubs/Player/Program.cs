@@ -46,12 +46,12 @@ public static class Program
 	{
 		EngineHost.Reset();
 		Screen.SetResolution(1024, 768, true);
-		// The game's sprite-text prefab (Resources "Texts/CreateText") as the editor imports it: with its font material,
-		// which a placeholder prefab file can't hold.
+		// The game's sprite-text prefab (Resources "Texts/CreateText") as the editor imports it: with its font material
+		// and no text (the texts a config creates stay blank until set), which a placeholder prefab file can't hold.
 		GameObject text = new GameObject("CreateText");
 		text.AddComponent<MeshFilter>();
 		text.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "FontMaterial1" };
-		text.AddComponent<SpriteTextMesh>();
+		text.AddComponent<SpriteTextMesh>().text = string.Empty;
 		EngineHost.AddAsset("Texts/CreateText", text);
 
 		GameObject main = new GameObject("Main Object");
