@@ -5,8 +5,8 @@ using ObteRia;
 using Xunit;
 
 // The menu windows Help, Info, Intro, Achievements, TrophyRoom, UpgradeRoom, Extras (+ LockedCE) and StrategyGuide,
-// played through the player. Windows without a button of their own yet are reached the way a saved game reaches them:
-// the profile's PLAYER/LastWindow, shown by MainMenu/Play.
+// played through the player, each opened by its button: Help, Info and TrophyRoom in the main menu, UpgradeRoom (the purse)
+// and StrategyGuide in the HUD of a location.
 public class ExtrasMenuTests : IDisposable
 {
 	readonly string user = Path.Combine(Path.GetTempPath(), "ObteRiaExtras" + Path.GetRandomFileName());
@@ -29,21 +29,26 @@ public class ExtrasMenuTests : IDisposable
 	[Fact]
 	public void HelpTurnsItsPagesRoundBothWays()
 	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Help");
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click Help/Next", "click Help/Prev", "click 312 120", "quit");
+		PlayerRun.NewProfile(user);
+		var run = PlayerRun.Run(user, "click MainMenu/Help", "wait 1", "click Help/Next", "click Help/Prev", "click 312 120",
+			"click Help/Close", "quit");
 		Assert.Contains("\"Help page 1\"", run["wait 1"]);
 		Assert.Contains("\"Help page 2\"", run["click Help/Next"]);
 		Assert.Contains("\"Help page 1\"", run["click Help/Prev"]);
 		Assert.Contains("\"Help page 8\"", run["click 312 120"]);   // Prev again: before page 1 comes the last page
+		Assert.DoesNotContain("see Help/", run["click Help/Close"]);
+		Assert.Contains("see MainMenu/Help", run["click Help/Close"]);
 	}
 
 	[Fact]
 	public void InfoShowsTheCreditsAndOpensTheForumLink()
 	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Info");
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "click Info/Forum", "quit");
+		PlayerRun.NewProfile(user);
+		var run = PlayerRun.Run(user, "click MainMenu/Info", "wait 2", "click Info/Forum", "click Info/Close", "quit");
 		Assert.Contains("see Info/creditsBack", run["wait 2"]);
 		Assert.Contains("Application.OpenURL: https://example.com/forum", run["click Info/Forum"]);
+		Assert.DoesNotContain("see Info/", run["click Info/Close"]);
+		Assert.Contains("see MainMenu/Info", run["click Info/Close"]);
 	}
 
 	[Fact]
@@ -94,42 +99,45 @@ public class ExtrasMenuTests : IDisposable
 	[Fact]
 	public void TrophyRoomPagesWrapAndUnfoundHerbsHaveNoName()
 	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "TrophyRoom");
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click TrophyRoom/Left", "quit");
+		PlayerRun.NewProfile(user);
+		var run = PlayerRun.Run(user, "click MainMenu/TrophyRoom", "wait 1", "click TrophyRoom/Left", "click TrophyRoom/Close", "quit");
 		Assert.Contains("\"Found 0/15\"", run["wait 1"]);
 		Assert.Contains("see TrophyRoom/herb1 ", run["wait 1"]);
 		Assert.Contains("see TrophyRoom/herb15 ", run["click TrophyRoom/Left"]);
 		Assert.DoesNotContain("textRealName", run["click TrophyRoom/Left"]);
+		Assert.DoesNotContain("see TrophyRoom/", run["click TrophyRoom/Close"]);
+		Assert.Contains("see MainMenu/TrophyRoom", run["click TrophyRoom/Close"]);
 	}
 
 	[Fact]
-	public void TrophyRoomOpensOnTheHerbALocationSent()
+	public void AHerbFoundInTheFirstLocationIsCountedInTheTrophyRoomAndTheMainMenuShowsNoHud()
 	{
-		// A location sent TrophyRoomMessageLink 5 while the trophy room was not loaded: the message waits in Shared.
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "TrophyRoom");
-		var shared = new Hashtable();
-		PList.Load(PlayerFile("Shared.xml"), shared);
-		var msg = new Hashtable { { "Message", "TrophyRoomMessageLink" }, { "Parameters", "5" } };
-		shared["TrophyRoom"] = new Hashtable { { "DoMessages", new ArrayList { msg } } };
-		PList.Save(PlayerFile("Shared.xml"), shared, false);
-
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "quit");
-		Assert.Contains("\"Found 1/15\"", run["wait 1"]);
-		Assert.Contains("see TrophyRoom/herb5 ", run["wait 1"]);
-		Assert.Contains("\"Herb 5\"", run["wait 1"]);
+		// the location's TrophyRoomMessageLink waits in Shared until the trophy room is loaded
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001", "ShowTips", false);
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "click Loc_001/herb", "key Escape", "click GamePause/MainMenu",
+			"wait 1", "click MainMenu/TrophyRoom", "quit");
+		Assert.DoesNotContain("see Loc_001/herb", run["click Loc_001/herb"]);
+		Assert.Contains("see MainMenu/Play", run["wait 1"]);
+		Assert.DoesNotContain("see Console/", run["wait 1"]);   // the pause's Main menu sets the HUD's None mode
+		Assert.Contains("\"Found 1/15\"", run["click MainMenu/TrophyRoom"]);
+		Assert.Contains("see TrophyRoom/herb1 ", run["click MainMenu/TrophyRoom"]);
+		Assert.Contains("\"Herb 1\"", run["click MainMenu/TrophyRoom"]);
 	}
 
 	[Fact]
 	public void UpgradeRoomSellsWhatTheMoneyPaysForAndRefusesTheRest()
 	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "UpgradeRoom", "Money", 100f);
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click UpgradeRoom/g0_Enabled", "click UpgradeRoom/g1_Enabled", "quit");
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001", "Money", 100f, "ShowTips", false);
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "click Console/border_Left/btn_Purse", "wait 1",
+			"click UpgradeRoom/g0_Enabled", "click UpgradeRoom/g1_Enabled", "click UpgradeRoom/Close", "quit");
 		Assert.Contains("textMoneyCount at", run["wait 1"]);
 		Assert.Contains("\"100\"", run["wait 1"]);
 		Assert.Contains("see UpgradeRoom/g0 ", run["click UpgradeRoom/g0_Enabled"]);   // costs 50
 		Assert.Contains("\"50\"", run["click UpgradeRoom/g0_Enabled"]);
 		Assert.DoesNotContain("see UpgradeRoom/g1 ", run["click UpgradeRoom/g1_Enabled"]);   // costs 100
 		Assert.Contains("\"50\"", run["click UpgradeRoom/g1_Enabled"]);
+		Assert.DoesNotContain("see UpgradeRoom/", run["click UpgradeRoom/Close"]);
+		Assert.Contains("see Loc_001/", run["click UpgradeRoom/Close"]);
 		var player = new Hashtable();
 		PList.Load(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0], player);
 		Assert.Equal(50f, player["Money"]);
@@ -152,9 +160,10 @@ public class ExtrasMenuTests : IDisposable
 	[Fact]
 	public void StrategyGuideOpensChaptersTurnsPagesWithinTheDemoAndZooms()
 	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "StrategyGuide");
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "click StrategyGuide/HomeChapter3", "click StrategyGuide/Right",
-			"click 940 400", "click StrategyGuide/Plane1", "quit");
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001", "ShowTips", false);
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "click Console/border_Right/btn_StrategyGuide", "wait 1",
+			"click StrategyGuide/HomeChapter3", "click StrategyGuide/Right", "click 940 400", "click StrategyGuide/Plane1",
+			"click StrategyGuide/Close", "quit");
 		Assert.Contains("see StrategyGuide/HomeChapter3 at 512,525 [click]", run["wait 1"]);
 		Assert.Contains("see StrategyGuide/HomeChapter4 at 512,480\n", run["wait 1"]);   // past the demo
 		Assert.Contains("\"5/6\"", run["click StrategyGuide/HomeChapter3"]);
@@ -163,5 +172,7 @@ public class ExtrasMenuTests : IDisposable
 		Assert.Contains("\"6/6\"", run["click StrategyGuide/Right"]);
 		Assert.Contains("\"1/6\"", run["click 940 400"]);   // the demo ends before chapter 4 (page 7)
 		Assert.Contains("see StrategyGuide/Plane1 at 512,419", run["click StrategyGuide/Plane1"]);
+		Assert.DoesNotContain("see StrategyGuide/", run["click StrategyGuide/Close"]);
+		Assert.Contains("see Loc_001/", run["click StrategyGuide/Close"]);
 	}
 }

@@ -207,6 +207,18 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void TheFirstLocationShowsItsFirstTipOnlyWithTheTipsOn()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001", "ShowTips", false);
+		Assert.DoesNotContain("see Tips/", PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "quit")["wait 2"]);
+		var run = PlayerRun.Run(user, "click MainMenu/Options", "click Options/Tips", "click TipsYesNo/Yes", "click Options/Ok",
+			"click MainMenu/Play", "wait 2", "click Loc_001/herb", "quit");
+		Assert.Matches("see Tips/border/textTips at \\S+ \"Click the highlighted object\"", run["wait 2"]);
+		Assert.Contains("see Tips/Arrow", run["wait 2"]);
+		Assert.DoesNotContain("see Tips/", run["click Loc_001/herb"]);   // the control it points at, clicked
+	}
+
+	[Fact]
 	public void ATipPointsAtAControlAndClickingItHidesTheTip()
 	{
 		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Nowhere");
