@@ -158,6 +158,38 @@ public class ExtrasMenuTests : IDisposable
 	}
 
 	[Fact]
+	public void ExtrasShowsOneSectionAtATimeAndTheirSetStaysLockedInTheDemo()
+	{
+		PlayerRun.NewProfile(user);
+		var run = PlayerRun.Run(user, "click MainMenu/Extras", "wait 1", "click Extras/Wallpapers", "click Extras/WallpapersPrev",
+			"click Extras/Screensavers", "click Extras/ScreensaversNext", "click Extras/Music", "click Extras/MusicSet", "quit");
+		Assert.Contains("see Extras/ConceptArtNext", run["wait 1"]);
+		Assert.DoesNotContain("see Extras/WallpapersNext", run["wait 1"]);
+		Assert.Contains("\"8/8\"", run["click Extras/WallpapersPrev"]);
+		Assert.DoesNotContain("see Extras/ConceptArtPlane", run["click Extras/WallpapersPrev"]);
+		string screensavers = run["click Extras/ScreensaversNext"];
+		Assert.Contains("see Extras/Helpers/textScreensavers at 300,343 \"2/3\"", screensavers);
+		Assert.DoesNotContain("textWallpapers", screensavers);
+		Assert.DoesNotContain("see Extras/WallpapersPlane", screensavers);
+		string music = run["click Extras/Music"];
+		Assert.Contains("see Extras/MBord5 at 300,400 [click]", music);
+		Assert.DoesNotContain("see Extras/ScreensaversPlane", music);
+		Assert.Contains("see LockedCE/Ok", run["click Extras/MusicSet"]);   // SETTINGS/Limit: the demo
+	}
+
+	[Fact]
+	public void ANewProfileThatVisitedTheExtrasKeepsSavingItsGame()
+	{
+		PlayerRun.Run(user, "type Tester\\n", "click MainMenu/Extras", "wait 1", "click Extras/Close", "wait 1", "click MainMenu/Play",
+			"click Difficulty/Expert", "wait 12", "quit");
+		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "quit");
+		Assert.Contains("see Loc_001/", run["wait 2"]);   // the next start goes on with the game
+		var player = new Hashtable();
+		PList.Load(Directory.GetFiles(Directory.GetDirectories(user, "Players", SearchOption.AllDirectories)[0], "_1_*.xml")[0], player);
+		Assert.Equal(2, player["Difficulty"]);
+	}
+
+	[Fact]
 	public void StrategyGuideOpensChaptersTurnsPagesWithinTheDemoAndZooms()
 	{
 		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001", "ShowTips", false);
