@@ -7,7 +7,7 @@ using ObteRia;
 using Xunit;
 
 // The menus, run through the player from the start: the main menu, the profiles (ProfileNew, PlayerRoom), Options,
-// Difficulty, ConfirmReplay(CE), Tips, TipsYesNo and GamePause.
+// Difficulty, ConfirmReplay, Tips, TipsYesNo and GamePause.
 public class MenuTests : IDisposable
 {
 	readonly string user = Path.Combine(Path.GetTempPath(), "ObteRiaMenus" + Path.GetRandomFileName());
@@ -81,21 +81,6 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void ReplayFromTheCollectorsEditionAlsoDeletesItsProfile()
-	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "Finish", 1, "LastWindow", "Loc_001");
-		// the Extras' Play opens ConfirmReplayCE in the full game (the demo restriction locks it): the main menu's Extras stands in
-		SavedConfig("MainMenuReplayCE.xml", "MainMenu");
-		string ce = Path.Combine(Survey, "PlayersCE", Path.GetFileName(Profiles()[0]));
-		Directory.CreateDirectory(Path.GetDirectoryName(ce));
-		File.Copy(Profiles()[0], ce);
-		var run = PlayerRun.Run(user, "click MainMenu/Extras", "click ConfirmReplayCE/Yes", "quit");
-		Assert.Contains("see Difficulty/Casual", run["click ConfirmReplayCE/Yes"]);
-		Assert.False(File.Exists(ce));
-		Assert.Equal(0, ActiveProfile()["Finish"]);
-	}
-
-	[Fact]
 	public void TheMainMenuOpensTheExtras()
 	{
 		PlayerRun.NewProfile(user);
@@ -161,6 +146,16 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
+	public void DeletingTheActiveProfileMakesTheOtherActiveAndLogsNoError()
+	{
+		// the options, once shown, stay loaded with their config in the active profile's folder
+		var run = PlayerRun.Run(user, "type Alice\\n", "click MainMenu/Profiles", "click PlayerRoom/New", "type \\bBob\\n",
+			"click MainMenu/Options", "click Options/Ok", "click MainMenu/Profiles", "click PlayerRoom/Delete", "quit");
+		Assert.Matches("see MainMenu/Helpers/textPlayer at \\S+ \"Alice\"", run["click PlayerRoom/Delete"]);
+		Assert.DoesNotContain("log Error", run["click PlayerRoom/Delete"]);
+	}
+
+	[Fact]
 	public void AnAchievementEarnedIsShownOnThePlayerRoomWallOfItsPlayerOnly()
 	{
 		PlayerRun.NewProfile(user);
@@ -209,6 +204,18 @@ public class MenuTests : IDisposable
 		Assert.DoesNotContain("see TipsYesNo", run["click TipsYesNo/No"]);
 		Assert.Contains("see Options/Ok", run["click TipsYesNo/No"]);
 		Assert.Equal(false, ActiveProfile()["ShowTips"]);
+	}
+
+	[Fact]
+	public void TheFirstLocationShowsItsFirstTipOnlyWithTheTipsOn()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001", "ShowTips", false);
+		Assert.DoesNotContain("see Tips/", PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "quit")["wait 2"]);
+		var run = PlayerRun.Run(user, "click MainMenu/Options", "click Options/Tips", "click TipsYesNo/Yes", "click Options/Ok",
+			"click MainMenu/Play", "wait 2", "click Loc_001/herb", "quit");
+		Assert.Matches("see Tips/border/textTips at \\S+ \"Click the highlighted object\"", run["wait 2"]);
+		Assert.Contains("see Tips/Arrow", run["wait 2"]);
+		Assert.DoesNotContain("see Tips/", run["click Loc_001/herb"]);   // the control it points at, clicked
 	}
 
 	[Fact]

@@ -9,13 +9,14 @@ public static class Art
 {
 	public static void Add()
 	{
-		// the sprite-text prefabs (Resources "Texts/..."): the font material names the font texture the game gives them
+		// the sprite-text prefabs (Resources "Texts/..."): the font material names the font texture the game gives them; no
+		// text (the texts a config creates stay blank until set)
 		foreach (string name in new[] { "CreateText", "BlockText", "InventoryText" })
 		{
 			GameObject text = new GameObject(name);
 			text.AddComponent<MeshFilter>();
 			text.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Diffuse")) { name = "FontMaterial1" };
-			text.AddComponent<SpriteTextMesh>();
+			text.AddComponent<SpriteTextMesh>().text = string.Empty;
 			EngineHost.AddAsset("Texts/" + name, text);
 		}
 		// the location name's panel (DoShowLocName): its frame "border" and "Helpers", which takes the name's text
