@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.CompilerServices;
+using ObteRia;
+using UnityEngine;
 using Xunit;
 
 // The gameplay layer (issue 10): WindowMgr's navigation, the HUD "Console", the inventory, the map, a dialogue,
@@ -142,11 +144,12 @@ public class GameplayTests
 		string user = NewUser("Difficulty", 1);
 		try
 		{
-			var run = Play(user, "wait 182", "click Console/border_Right/btn_Hint", "wait 2",
-				"click Loc_001/toHO", "wait 1.1", "click 100 650", "click Loc_003/cup", "wait 3.1", "click Loc_003/vase", "wait 3.2",
+			// entered from Loc_001 (its stream skipped) and left: the next start goes back into it from the main menu
+			Play(user, "wait 182", "click Console/border_Right/btn_Hint", "wait 2", "click Loc_001/toHO", "wait 1.1");
+			var run = Play(user, "wait 0.1", "click 100 650", "click Loc_003/cup", "wait 3.1", "click Loc_003/vase", "wait 3.2",
 				"click Loc_003/cup", "wait 1.3", "click Loc_003/book", "wait 1.4", "click Loc_003/apple", "wait 3.5");
 			// the set chosen: its three objects listed in the HUD; the other set's vase stays in the scene, passive
-			string shown = run["wait 1.1"];
+			string shown = run["wait 0.1"];
 			Assert.Contains("see Console/border_HO/textCount at 512,92 \"3\"", shown);
 			foreach (string item in new[] { "\"Cup\"", "\"Book\"", "\"Apple\"" }) Assert.Contains(item, shown);
 			Assert.DoesNotContain("\"Vase\"", shown);
@@ -161,7 +164,7 @@ public class GameplayTests
 			Assert.DoesNotContain("see Loc_003/cup", run["wait 1.3"]);
 			Assert.Contains("see Console/border_HO/textCount at 512,92 \"2\"", run["wait 1.3"]);
 			Assert.Contains("/Stroke", run["wait 1.3"]);
-			// the last one solves the set: LocationSolved1 gives the lens and goes back; the first scene without hints is an achievement
+			// the last one solves the set: LocationSolved1 gives the lens and goes to Loc_001 (not back to the main menu); the first scene without hints is an achievement
 			string back = run["wait 3.5"];
 			Assert.Contains("see Loc_001/Back", back);
 			Assert.DoesNotContain("see Loc_003/", back);
@@ -169,6 +172,8 @@ public class GameplayTests
 			Assert.DoesNotContain("see Loc_001/toHO", back);   // its way in closed by the scene's LocationSolved1
 			string saved = File.ReadAllText(ProfileFile(user, "Loc_003"));
 			Assert.Contains("<key>SolvedHOSet</key><array><integer>1</integer></array>", saved);
+			Assert.Contains("<key>HOSolvedStarted</key><false />", saved);
+			Assert.Contains("<key>LastWindow</key><string>Loc_001</string>", File.ReadAllText(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0]));
 			Assert.Contains("<key>Lens</key>", File.ReadAllText(ProfileFile(user, "Objects")));
 		}
 		finally
@@ -205,6 +210,8 @@ public class GameplayTests
 			Assert.Contains("<key>Enable</key><dict /><key>OrderNumber</key><integer>1</integer>", File.ReadAllText(ProfileFile(user, "Objects")));
 			Assert.Contains("<key>Disable</key><dict><key>Key</key>", File.ReadAllText(ProfileFile(user, "Objects")));
 			Assert.Contains("<key>FoundedItemsList</key><dict><key>Key</key><true />", File.ReadAllText(ProfileFile(user, "Shared")));
+			// next start: the stream solved again on the load does not bring the key back
+			Assert.DoesNotContain("see Loc_001/key", Play(user, "wait 2")["wait 2"]);
 		}
 		finally
 		{
@@ -346,11 +353,11 @@ public class GameplayTests
 		string user = NewUser();
 		try
 		{
-			var run = Play(user, "click Loc_001/toHO", "wait 40", "wait 6", "click Loc_003/cup", "wait 1.1", "click Console/border_Right/btn_Hint", "wait 1.2");
+			var run = Play(user, "click Loc_001/toHO", "wait 40", "wait 6", "click Console/border_Right/btn_Hint", "wait 1.2");
 			Assert.Contains("textHINT at 931,20 \"Hint\"", run["wait 40"]);
 			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 40"]);
 			Assert.Contains("btn_Hint at 929,70 [click]", run["wait 6"]);
-			// used: the meter empties and the scene is saved as hinted (no achievement for it)
+			// used before any find: the meter empties and the scene is saved as hinted (no achievement for it)
 			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 1.2"]);
 			Assert.DoesNotContain("see Console/border_Right/btn_Hint/hintProg1 ", run["wait 1.2"]);
 			Assert.Contains("<key>Hinted</key><true />", File.ReadAllText(ProfileFile(user, "Loc_003")));
@@ -370,6 +377,54 @@ public class GameplayTests
 		}
 		finally
 		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	[Fact]
+	public void HintInLoc001PointsAtTheNextThingToDoIsSpentAndWhereNothingIsLeftShowsTheHintText()
+	{
+		string user = NewUser();
+		try
+		{
+			// the hint button clicked at three points of it (a line of input is one block of what was seen)
+			var run = Play(user, Concat(SkipStream, new[] { "wait 46", "click 929 70", "wait 1.1", "click Loc_001/key", "wait 1.2", "click FoundedItems/Ok",
+				"wait 46.1", "click 930 71", "wait 1.3", "click Loc_001/toZoom", "wait 1.4", "click Loc_001zoom1/coin", "wait 1.5", "click FoundedItems/Ok",
+				"wait 1.6", "click Loc_001/toZoom", "wait 46.2", "click 931 72", "wait 1.7" }));
+			// the stream stopped, the key is next; taken, the chest it opens: each hint spends the meter
+			Assert.Contains("In window [Loc_001] hint №1.", run["click 929 70"]);
+			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 1.1"]);
+			Assert.Contains("In window [Loc_001] hint №2.", run["click 930 71"]);
+			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 1.3"]);
+			// in the zoom, its coin taken: nothing to point at, the first hint of the order tells where to look
+			Assert.DoesNotContain("hint №", run["click 931 72"]);
+			Assert.Contains("see HintTable/Helpers/textMessage at 530,640 \"Look around the house for what it hides.\"", run["wait 1.7"]);
+			Assert.DoesNotContain("btn_Hint at 929,70 [click]", run["wait 1.7"]);
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	// The main menu's music, then Loc_001's music and ambient, from their configs and placeholders (in this process: the player
+	// shows no sound).
+	[Fact]
+	public void MainMenuAndLoc001PlayTheirMusicAndLoc001ItsAmbient()
+	{
+		string user = NewUser();
+		try
+		{
+			InProcess.Start(user, null);
+			Assert.True(SoundMgr.IsMusicPlayed("Musics/Abduction") && GameObject.Find("MusicPlayer").audio.isPlaying);
+			InProcess.Click(BaseWindowControl.iWindowControls["MainMenu"].transform.Find("Play").gameObject);
+			EngineHost.Run(2f);
+			Assert.True(SoundMgr.IsMusicPlayed("Musics/CreepySleepy") && !SoundMgr.IsMusicPlayed("Musics/Abduction"));
+			Assert.True(SoundMgr.IsSoundPlayed("Ambients/Rain") && GameObject.Find("AmbientPlayer").audio.isPlaying);
+		}
+		finally
+		{
+			InProcess.Stop();
 			Directory.Delete(user, true);
 		}
 	}
