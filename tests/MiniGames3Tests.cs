@@ -10,9 +10,9 @@ using Xunit;
 // Mini-games, part 3: each game played from its window through the real moves to its solved state.
 public class MiniGames3Tests
 {
-	// A profile that stands at the window; Play opens it, the lines are played, then the window's saved config and the
-	// profile are read back. Returns the printed blocks.
-	static Dictionary<string, string> Play(string window, out Hashtable config, out Hashtable player, IEnumerable<string> lines)
+	// A profile that stands at the window; Play opens it, the lines are played, then the window's saved config, the
+	// profile and its Shared table are read back. Returns the printed blocks.
+	static Dictionary<string, string> Play(string window, out Hashtable config, out Hashtable player, out Hashtable shared, IEnumerable<string> lines)
 	{
 		string user = Path.Combine(Path.GetTempPath(), "ObteRiaMG3" + Path.GetRandomFileName());
 		Directory.CreateDirectory(user);
@@ -27,17 +27,14 @@ public class MiniGames3Tests
 			PList.Load(Directory.GetFiles(user, window + ".xml", SearchOption.AllDirectories).Single(), config);
 			player = new Hashtable();
 			PList.Load(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories).Single(), player);
+			shared = new Hashtable();
+			PList.Load(Directory.GetFiles(user, "Shared.xml", SearchOption.AllDirectories).Single(), shared);
 			return run;
 		}
 		finally
 		{
 			Directory.Delete(user, true);
 		}
-	}
-
-	static string All(Dictionary<string, string> run)
-	{
-		return string.Join("\n", run.Values);
 	}
 
 	static bool MiniGameSolved(Hashtable config)
@@ -51,9 +48,12 @@ public class MiniGames3Tests
 		return games != null && games.Contains(window);
 	}
 
-	static void AssertLocationSolved(Dictionary<string, string> run, string window)
+	// LocationSolved puts "<window>Solved" into the Shared table of the parent: the location of a zoom, else GameMap.
+	static bool LocationSolved(Hashtable shared, string window)
 	{
-		Assert.Contains("ACTION: LocationSolved, EXECUTOR: " + window + ", MSG: Log", All(run));
+		int zoom = window.IndexOf("_zoom");
+		var parent = shared[zoom < 0 ? "GameMap" : window.Substring(0, zoom)] as Hashtable;
+		return parent != null && parent.Contains(window + "Solved");
 	}
 
 	static IEnumerable<string> Clicks(string window, IEnumerable<string> names, double wait)
@@ -70,23 +70,23 @@ public class MiniGames3Tests
 	{
 		// Stone 2 first is wrong (the order is 5,2,4,1,3): the window's DoReset gives it back; then the right order.
 		var moves = Clicks("Loc_102_zoom3", new[] { "Stone2", "Stone5", "Stone2", "Stone4", "Stone1", "Stone3" }, 1.5);
-		var run = Play("Loc_102_zoom3", out Hashtable config, out Hashtable player, moves.Concat(new[] { "wait 2" }));
+		var run = Play("Loc_102_zoom3", out Hashtable config, out Hashtable player, out Hashtable shared, moves.Concat(new[] { "wait 2" }));
 		var saved = (Hashtable)config["Saved"];
 		Assert.True((bool)saved["solved"]);
 		Assert.Equal(new ArrayList { 5, 2, 4, 1, 3 }, (ArrayList)saved["places"]);
-		AssertLocationSolved(run, "Loc_102_zoom3");
+		Assert.True(LocationSolved(shared, "Loc_102_zoom3"));
 		Assert.False(Counted(player, "Loc_102_zoom3"));   // a zoom is not an extras mini-game
 	}
 
 	[Fact]
 	public void Loc110zoom2_LampsOneTwoFiveSix()
 	{
-		var run = Play("Loc_110_zoom2", out Hashtable config, out Hashtable player,
+		var run = Play("Loc_110_zoom2", out Hashtable config, out Hashtable player, out Hashtable shared,
 			Clicks("Loc_110_zoom2", new[] { "Bt1Copy", "Bt2Copy", "Bt5Copy", "Bt6Copy" }, 0.1).Concat(new[] { "wait 2" }));
 		Assert.True(MiniGameSolved(config));
 		Assert.Contains("see Loc_110_zoom2/Lamp5", run["wait 2"]);
 		Assert.DoesNotContain("see Loc_110_zoom2/Lamp3", run["wait 2"]);
-		AssertLocationSolved(run, "Loc_110_zoom2");
+		Assert.True(LocationSolved(shared, "Loc_110_zoom2"));
 		Assert.False(Counted(player, "Loc_110_zoom2"));
 	}
 
@@ -98,9 +98,9 @@ public class MiniGames3Tests
 		var lines = new List<string> { "click Loc_112/horse", "wait 1" };
 		lines.AddRange(Clicks("Loc_112", tour, 2));
 		lines.Add("wait 4");
-		var run = Play("Loc_112", out Hashtable config, out Hashtable player, lines);
+		var run = Play("Loc_112", out Hashtable config, out Hashtable player, out Hashtable shared, lines);
 		Assert.True(MiniGameSolved(config));
-		AssertLocationSolved(run, "Loc_112");
+		Assert.True(LocationSolved(shared, "Loc_112"));
 		Assert.True(Counted(player, "Loc_112"));
 		Assert.Equal(1, (int)((Hashtable)player["Achievements"])["MGCounter"]);
 	}
@@ -114,12 +114,12 @@ public class MiniGames3Tests
 		for (int r = 0; r < 5; r++)
 			for (int c = 0; c < 7; c++)
 				for (int k = 0; k < (4 - start[r, c]) % 4; k++) tiles.Add("EDCBA"[r] + (c + 1).ToString());
-		var run = Play("Loc_119_zoom5", out Hashtable config, out Hashtable player,
+		var run = Play("Loc_119_zoom5", out Hashtable config, out Hashtable player, out Hashtable shared,
 			Clicks("Loc_119_zoom5", tiles, 0.5).Concat(new[] { "wait 3" }));
 		Assert.True(MiniGameSolved(config));
 		var cycles = (ArrayList)((Hashtable)((Hashtable)config["Saved"])["MiniGame"])["BlockCycle"];
 		Assert.All(cycles.Cast<int>(), c => Assert.Equal(0, c));
-		AssertLocationSolved(run, "Loc_119_zoom5");
+		Assert.True(LocationSolved(shared, "Loc_119_zoom5"));
 		Assert.False(Counted(player, "Loc_119_zoom5"));
 	}
 
@@ -142,12 +142,12 @@ public class MiniGames3Tests
 		var lines = new List<string>();
 		for (int i = 0; i < moves.GetLength(0); i++) { lines.Add("drag " + p[moves[i, 0]] + " " + p[moves[i, 1]]); lines.Add("wait 0.3"); }
 		lines.Add("wait 5");
-		var run = Play("Loc_109", out Hashtable config, out Hashtable player, lines);
+		var run = Play("Loc_109", out Hashtable config, out Hashtable player, out Hashtable shared, lines);
 		var saved = (Hashtable)config["Saved"];
 		Assert.True((bool)saved["solved"]);
 		Assert.Equal(new ArrayList { 4, 6, 5, 2, 1, 3 }, (ArrayList)saved["chips"]);
 		Assert.Equal(0, (int)saved["curstep"]);
-		AssertLocationSolved(run, "Loc_109");
+		Assert.True(LocationSolved(shared, "Loc_109"));
 	}
 
 	[Fact]
@@ -164,22 +164,22 @@ public class MiniGames3Tests
 			"9-10 1-9 10-11 9-10 11-5 5-4 10-11 8-10 10-9 9-1 11-5";
 		var lines = solution.Split(' ').Select(m => m.Split('-')).Select(m => DragToward(pl[int.Parse(m[0])], pl[int.Parse(m[1])])).ToList();
 		lines.Add("wait 5");
-		var run = Play("Loc_114", out Hashtable config, out Hashtable player, lines);
+		var run = Play("Loc_114", out Hashtable config, out Hashtable player, out Hashtable shared, lines);
 		var saved = (Hashtable)config["Saved"];
 		Assert.True((bool)saved["solved"]);
 		Assert.Equal(new ArrayList { 6, 7, 4, 5, 2, 3, 0, 1 }, (ArrayList)saved["chips"]);
-		AssertLocationSolved(run, "Loc_114");
+		Assert.True(LocationSolved(shared, "Loc_114"));
 	}
 
 	[Fact]
 	public void Loc116_GreenSparkSteppedToTheEnd()
 	{
-		var run = Play("Loc_116", out Hashtable config, out Hashtable player,
+		var run = Play("Loc_116", out Hashtable config, out Hashtable player, out Hashtable shared,
 			Enumerable.Repeat(new[] { "click Loc_116/Button", "wait 0.5" }, 33).SelectMany(l => l).Concat(new[] { "wait 4" }));
 		Assert.True(MiniGameSolved(config));
 		Assert.Equal(33, (int)((Hashtable)((Hashtable)config["Saved"])["MiniGame"])["CurPoint"]);
 		Assert.Contains("see Loc_116/green at 800,760", run["wait 4"]);
-		AssertLocationSolved(run, "Loc_116");
+		Assert.True(LocationSolved(shared, "Loc_116"));
 		Assert.True(Counted(player, "Loc_116"));
 	}
 
@@ -188,7 +188,7 @@ public class MiniGames3Tests
 	{
 		// no win of its own: while the window is shown the fly turns and flies between six fixed points; the HUD's skip
 		// (the hint button in mini-game mode, once charged) solves it through QuickSolve
-		var run = Play("Loc_106", out Hashtable config, out Hashtable player,
+		var run = Play("Loc_106", out Hashtable config, out Hashtable player, out Hashtable shared,
 			new[] { "wait 1.5", "wait 1.5", "wait 1.5", "wait 1.5", "wait 120", "click Console/border_Right/btn_Hint", "wait 3" });
 		string[] points = { "727,211", "702,184", "652,207", "698,212", "665,241", "690,238" };
 		var seen = new[] { "wait 1", "wait 1.5" }.Concat(new[] { "wait 120" })
@@ -198,7 +198,7 @@ public class MiniGames3Tests
 		var miniGame = (Hashtable)((Hashtable)config["Saved"])["MiniGame"];
 		Assert.True((bool)miniGame["Solved"]);
 		Assert.True((bool)miniGame["Skiped"]);
-		AssertLocationSolved(run, "Loc_106");
+		Assert.True(LocationSolved(shared, "Loc_106"));
 	}
 
 	[Fact]
@@ -208,11 +208,11 @@ public class MiniGames3Tests
 		// the release snaps it to the nearest sixth
 		string[] drags = { "drag 542 400 497 374", "drag 542 620 527 646", "drag 351 510 336 536", "drag 351 510 306 536",
 			"drag 542 180 497 206", "drag 733 290 718 316", "drag 733 510 688 536" };
-		var run = Play("Loc_111", out Hashtable config, out Hashtable player, drags.SelectMany(d => new[] { d, "wait 2" }).Concat(new[] { "wait 3" }));
+		var run = Play("Loc_111", out Hashtable config, out Hashtable player, out Hashtable shared, drags.SelectMany(d => new[] { d, "wait 2" }).Concat(new[] { "wait 3" }));
 		Assert.True(MiniGameSolved(config));
 		var pos = (ArrayList)((Hashtable)((Hashtable)config["Saved"])["MiniGame"])["BaraPos"];
 		Assert.All(pos.Cast<object>(), a => Assert.Equal(0.0, System.Convert.ToDouble(a), 3));
-		AssertLocationSolved(run, "Loc_111");
+		Assert.True(LocationSolved(shared, "Loc_111"));
 		Assert.True(Counted(player, "Loc_111"));
 	}
 
@@ -222,13 +222,13 @@ public class MiniGames3Tests
 		// the five mirrors are set up when the window shows (each sends TurnThis); the ray then starts at mirror 1 and the
 		// chain 1-2-3-4-5 with the angles 1,1,2,1,2 lights every lamp
 		string[] turns = { "1", "2", "3", "3", "4", "5", "5" };
-		var run = Play("Loc_115", out Hashtable config, out Hashtable player,
+		var run = Play("Loc_115", out Hashtable config, out Hashtable player, out Hashtable shared,
 			turns.SelectMany(n => new[] { "click Loc_115/anchormirror" + n + "/mirror" + n, "wait 0.5" }).Concat(new[] { "wait 3" }));
 		var saved = (Hashtable)config["Saved"];
 		Assert.True((bool)saved["solved"]);
 		Assert.Equal(new ArrayList { 1, 1, 2, 1, 2 }, (ArrayList)saved["chips"]);
 		foreach (string n in new[] { "2", "3", "4", "5" }) Assert.Contains("see Loc_115/anchormirror" + n + "/lamp" + n, run["wait 3"]);
-		AssertLocationSolved(run, "Loc_115");
+		Assert.True(LocationSolved(shared, "Loc_115"));
 	}
 
 	// The player as a running process, played a line at a time (the next move depends on what it shows): after each line a
@@ -286,7 +286,6 @@ public class MiniGames3Tests
 		try
 		{
 			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_103");
-			var log = new System.Text.StringBuilder();
 			using (var player = new LivePlayer(user))
 			{
 				player.Do("click MainMenu/Play");
@@ -299,19 +298,20 @@ public class MiniGames3Tests
 						// the element picture shown at the level's centre; the tile of that element in the plank's row
 						string shown = type.Distinct().Single(t => block.Contains("see Loc_103/" + t + " at"));
 						int tile = Enumerable.Range(level * 18 + row * 3 + 1, 3).Single(n => type[n - 1] == shown);
-						log.Append(player.Do("click Loc_103/b" + tile));
+						player.Do("click Loc_103/b" + tile);
 						block = player.Do("wait 4.5");
-						log.Append(block);
 						Assert.DoesNotContain("see Loc_103/no at", block);
 					}
-				log.Append(player.Do("wait 3"));
+				player.Do("wait 3");
 			}
 			var config = new Hashtable();
 			PList.Load(Directory.GetFiles(user, "Loc_103.xml", SearchOption.AllDirectories).Single(), config);
 			var miniGame = (Hashtable)((Hashtable)config["Saved"])["MiniGame"];
 			Assert.True((bool)miniGame["Solved"]);
 			Assert.Equal(2, (int)miniGame["PlankLevel"]);
-			Assert.Contains("ACTION: LocationSolved, EXECUTOR: Loc_103, MSG: Log", log.ToString());
+			var shared = new Hashtable();
+			PList.Load(Directory.GetFiles(user, "Shared.xml", SearchOption.AllDirectories).Single(), shared);
+			Assert.True(LocationSolved(shared, "Loc_103"));
 			var profile = new Hashtable();
 			PList.Load(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories).Single(), profile);
 			Assert.True(Counted(profile, "Loc_103"));
@@ -328,7 +328,7 @@ public class MiniGames3Tests
 		var lines = new List<string> { "drag 400 550 400 400", "wait 0.5" };      // gear 1 onto gear 2's place: it goes back
 		for (int i = 0; i < 7; i++) { lines.Add(i % 2 == 0 ? "drag 400 550 250 400" : "drag 250 400 400 550"); lines.Add("wait 0.3"); }
 		lines.Add("wait 2");                                                     // the seventh step leaves it unsolved
-		var run = Play("Loc_109", out Hashtable config, out Hashtable player, lines);
+		var run = Play("Loc_109", out Hashtable config, out Hashtable player, out Hashtable shared, lines);
 		Assert.Contains("see Loc_109/gear1 at 400,550", run["drag 400 550 400 400"]);
 		Assert.Contains("see Loc_109/gear2 at 400,400", run["drag 400 550 400 400"]);
 		var saved = (Hashtable)config["Saved"];
@@ -336,14 +336,14 @@ public class MiniGames3Tests
 		Assert.Equal(new ArrayList { 1, 2, 3, 4, 5, 6 }, (ArrayList)saved["chips"]);
 		Assert.Equal(6, (int)saved["curstep"]);
 		Assert.Contains("see Loc_109/gear1 at 400,550", run["wait 2"]);
-		Assert.DoesNotContain("LocationSolved", All(run));
+		Assert.False(LocationSolved(shared, "Loc_109"));
 	}
 
 	[Fact]
 	public void Loc114_AChipDoesNotGoOntoAnOccupiedPlace()
 	{
 		// chip 1 pulled toward place 0 (chip 0 stands there; its only free way is to place 9)
-		var run = Play("Loc_114", out Hashtable config, out Hashtable player, new[] { "drag 245 402 245 336", "wait 0.5" });
+		var run = Play("Loc_114", out Hashtable config, out Hashtable player, out Hashtable shared, new[] { "drag 245 402 245 336", "wait 0.5" });
 		Assert.Contains("see Loc_114/Chip1 at 245,417", run["wait 0.5"]);
 		Assert.Contains("see Loc_114/Chip0 at 245,310", run["wait 0.5"]);
 	}
@@ -351,10 +351,10 @@ public class MiniGames3Tests
 	[Fact]
 	public void Loc110zoom2_FourLampsButWrongAllGoOut()
 	{
-		var run = Play("Loc_110_zoom2", out Hashtable config, out Hashtable player,
+		var run = Play("Loc_110_zoom2", out Hashtable config, out Hashtable player, out Hashtable shared,
 			Clicks("Loc_110_zoom2", new[] { "Bt1Copy", "Bt2Copy", "Bt3Copy", "Bt4Copy" }, 0.1).Concat(new[] { "wait 1" }));
 		Assert.Contains("see Loc_110_zoom2/Lamp3", run["click Loc_110_zoom2/Bt3Copy"]);
 		Assert.DoesNotContain("see Loc_110_zoom2/Lamp", run["wait 1"]);
-		Assert.DoesNotContain("LocationSolved", All(run));
+		Assert.False(LocationSolved(shared, "Loc_110_zoom2"));
 	}
 }
