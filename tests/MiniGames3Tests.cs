@@ -172,10 +172,18 @@ public class MiniGames3Tests
 	}
 
 	[Fact]
-	public void Loc116_GreenSparkSteppedToTheEnd()
+	public void Loc116_AStepIntoABlueSparksWaySendsTheGreenBack_AWellTimedRouteSolves()
 	{
-		var run = Play("Loc_116", out Hashtable config, out Hashtable player, out Hashtable shared,
-			Enumerable.Repeat(new[] { "click Loc_116/Button", "wait 0.5" }, 33).SelectMany(l => l).Concat(new[] { "wait 4" }));
+		// the blue sparks circle their squares from the window's start; the seconds waited before each press of the route
+		// p1..p33 and out, so that no step meets a spark
+		double[] route = { 0, 0, 0, 0, 0, 0.5, 0.1, 0, 0, 0.2, 0.9, 0, 0, 0, 0.1, 0, 0, 0, 0, 0, 0, 0.1, 0.1, 0, 0.1, 0.2, 0, 0.1, 0.2, 0.1, 0.3, 0.3, 0 };
+		var lines = Enumerable.Repeat("click Loc_116/Button", 5).ToList();
+		lines.AddRange(new[] { "wait 4.25", "click Loc_116/Button", "wait 2.5" });   // p6 to p7 as the spark of its square passes
+		lines.AddRange(route.SelectMany(w => new[] { "wait " + w.ToString(System.Globalization.CultureInfo.InvariantCulture), "click Loc_116/Button" }));
+		lines.Add("wait 4");
+		var run = Play("Loc_116", out Hashtable config, out Hashtable player, out Hashtable shared, lines);
+		Assert.Contains("see Loc_116/green at 636,300", run["wait 4.25"]);
+		Assert.Contains("see Loc_116/green at 610,192", run["wait 2.5"]);     // hit: back at p1
 		Assert.True(MiniGameSolved(config));
 		Assert.Equal(33, (int)((Hashtable)((Hashtable)config["Saved"])["MiniGame"])["CurPoint"]);
 		Assert.Contains("see Loc_116/green at 800,760", run["wait 4"]);
