@@ -213,9 +213,12 @@ public class MiniGames1Tests
 	[Fact]
 	public void Loc004Zoom6_ClockHandsDraggedToTheTime_NotCountedAsAZoom()
 	{
-		// minute hand first (its tip is clear of the hour hand), then the hour hand; each snaps to its dial mark
-		var p = AssertSolved(Play("Loc_004_zoom6", new[] { "drag 451 342 583 486", "wait 1", "drag 481 394 457 339" }),
-			"Loc_004_zoom6", "Loc_004");
+		// each hand taken and drawn toward its mark (from the dial's centre 501,429): it follows the cursor and snaps to the
+		// mark on the cursor's side
+		string hour = "drag 486 466 466 357", minute = "drag 511 488 581 489";
+		var p = AssertSolved(Play("Loc_004_zoom6", new[] { hour, "wait 1", minute }), "Loc_004_zoom6", "Loc_004");
+		Assert.Contains("see Loc_004_zoom6/LookAtAnchorH/arrow2_1 at 483,393", p.Blocks[hour]);
+		Assert.Contains("see Loc_004_zoom6/LookAtAnchorM/arrow1_1 at 549,465", p.Blocks[minute]);
 		Assert.Equal(282f, (float)p.MiniGame["PosH"], 1);
 		Assert.Equal(107f, (float)p.MiniGame["PosM"], 1);
 	}
