@@ -156,6 +156,7 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		}
 		Assert.InRange(lowest, 0.2f, 0.3f);
 		Assert.InRange(turned, 29f, 31f);
+		Assert.Equal(new Vector3(760f, 120f, 60f), hand.localPosition);   // the hand swings about its anchor, a point of the window
 		Assert.Contains(wnd.GetComponentsInChildren<ParticleEmitter>(false), e => e.name.StartsWith("CigarPuffMini"));
 		Assert.True(obj("Scroll").renderer.material.GetTextureOffset("_SecondTex").x < second.x - 0.3f);
 		Assert.True(obj("TexScroll").renderer.material.GetTextureOffset("_MainTex").x > main.x + 0.3f);

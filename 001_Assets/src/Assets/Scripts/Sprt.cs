@@ -96,13 +96,12 @@ public static class Sprt
 		return copy;
 	}
 
-	// точка опоры: новый объект в точке anchor (локальные x, y спрайта), спрайт становится его дочерним;
-	// вращать / масштабировать надо возвращенный объект
+	// точка опоры: новый объект в точке anchor (x, y в координатах родителя спрайта, т.е. точка окна), спрайт становится
+	// его дочерним на прежнем месте; вращать / масштабировать надо возвращенный объект
 	public static GameObject CreateAnchor(GameObject go, Vector2 anchor)
 	{
 		Transform tr = go.transform;
-		Vector3 scale = tr.localScale;
-		Vector3 offset = new Vector3(anchor.x * scale.x, anchor.y * scale.y, 0f);
+		Vector3 offset = new Vector3(anchor.x - tr.localPosition.x, anchor.y - tr.localPosition.y, 0f);
 
 		GameObject anchorGO = new GameObject(go.name + "Anchor");
 		anchorGO.transform.parent = tr.parent;
