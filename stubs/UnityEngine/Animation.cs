@@ -33,12 +33,6 @@ namespace UnityEngine
 		public float length { get; private set; }
 		public WrapMode wrapMode { get; set; }
 
-		public float normalizedTime
-		{
-			get { return time / length; }
-			set { time = value * length; }
-		}
-
 		internal void Advance(float dt)
 		{
 			time += dt * speed;
@@ -124,12 +118,6 @@ namespace UnityEngine
 			}
 		}
 
-		public bool IsPlaying(string name)
-		{
-			foreach (AnimationState s in _states) if (s.name == name) return s.playing;
-			return false;
-		}
-
 		// Plays the default clip: the first one named on this component; false if none.
 		public bool Play()
 		{
@@ -150,16 +138,6 @@ namespace UnityEngine
 			}
 			state.playing = true;
 			return true;
-		}
-
-		// Stops and rewinds every clip.
-		public void Stop()
-		{
-			foreach (AnimationState s in _states)
-			{
-				s.playing = false;
-				s.time = 0f;
-			}
 		}
 
 		internal override void EngineUpdate()

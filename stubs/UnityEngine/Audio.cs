@@ -35,13 +35,6 @@ namespace UnityEngine
 		public float maxDistance { get; set; } = 500f;
 		public AudioRolloffMode rolloffMode { get; set; }
 
-		// Playing position in seconds.
-		public float time
-		{
-			get { return _time; }
-			set { _time = value < 0f ? 0f : value; }
-		}
-
 		public bool isPlaying { get { return _playing && !_paused; } }
 
 		// Plays the clip from its start, or resumes it after Pause.

@@ -8,7 +8,6 @@ namespace UnityEngine
 		const float FieldOfView = 60f;
 		bool _ortho;
 		float _orthoSize = 5f, _near = 0.3f, _far = 1000f;
-		float? _aspect;
 		Matrix4x4? _customProjection;
 
 		// The first enabled camera of an active scene object.
@@ -37,12 +36,8 @@ namespace UnityEngine
 		public float nearClipPlane { get { return _near; } set { _near = value; } }
 		public float farClipPlane { get { return _far; } set { _far = value; } }
 
-		// Width / height; from the screen unless set.
-		public float aspect
-		{
-			get { return _aspect ?? (float)Screen.width / Screen.height; }
-			set { _aspect = value; }
-		}
+		// Width / height of the screen.
+		public float aspect { get { return (float)Screen.width / Screen.height; } }
 
 		// Computed from the settings unless set.
 		public Matrix4x4 projectionMatrix

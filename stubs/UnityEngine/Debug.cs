@@ -1,4 +1,4 @@
-// Stand-in for Unity 4's Debug: messages go to EngineHost.Logged (and to the console when EngineHost.EchoLog).
+// Stand-in for Unity 4's Debug: messages go to EngineHost.Logged.
 namespace UnityEngine
 {
 	public static class Debug

@@ -25,6 +25,8 @@ namespace UnityEngine
 		static EngineHost()
 		{
 			System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
+			// Unity's Mono gives the user's data folder even when it is missing (.NET gives "" then): it is made
+			Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
 		}
 
 		static partial void OnReset();
@@ -90,9 +92,6 @@ namespace UnityEngine
 
 		// kind: "Log", "Warning", "Error" or "Exception".
 		public static event Action<string, string> Logged;
-
-		// Debug messages also to the console.
-		public static bool EchoLog { get; set; }
 
 		// Every live scene object (active or not).
 		public static IEnumerable<GameObject> SceneObjects()
@@ -500,7 +499,6 @@ namespace UnityEngine
 		{
 			string s = message == null ? "Null" : message.ToString();
 			Logged?.Invoke(kind, s);
-			if (EchoLog) Console.Out.WriteLine(kind + ": " + s);
 		}
 
 		internal static void LogException(Exception e)

@@ -60,8 +60,6 @@ namespace UnityEngine
 
 		public static bool GetKeyDown(KeyCode key) { return !resetThisFrame && keys.Contains(key) && !prevKeys.Contains(key); }
 
-		public static bool GetKeyUp(KeyCode key) { return !resetThisFrame && !keys.Contains(key) && prevKeys.Contains(key); }
-
 		// The text typed this frame ("\b" for backspace).
 		public static string inputString { get { return resetThisFrame ? "" : text; } }
 

@@ -36,9 +36,7 @@ namespace UnityEngine
 
 		public bool isDone { get { return true; } }
 		public string error { get { return _error; } }
-		public byte[] bytes { get { return _bytes == null ? new byte[0] : (byte[])_bytes.Clone(); } }
 		public int size { get { return _bytes == null ? 0 : _bytes.Length; } }
-		public string text { get { return AssetImport.Text(_bytes); } }
 
 		string Name { get { return Path.GetFileNameWithoutExtension(FilePath(_url) ?? string.Empty); } }
 

@@ -21,7 +21,7 @@ namespace ObteRia
         // ключ глобальных подписок; остальные ключи - GameObject-владельцы
         private static readonly object Global = new object();
         private static readonly Dictionary<object, Dictionary<string, List<Listener>>> _tables =
-            new Dictionary<object, Dictionary<string, List<Listener>>>(ReferenceEqualityComparer.Instance);
+            new Dictionary<object, Dictionary<string, List<Listener>>>();
 
         public static void AddListener(string msg, MsgDelegate0 handler) { Add(Global, msg, handler); }
         public static void AddListener(string msg, MsgDelegate1 handler) { Add(Global, msg, handler); }

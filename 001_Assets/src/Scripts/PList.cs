@@ -8,8 +8,8 @@ using System.Xml;
 namespace ObteRia
 {
     // Конфигурации в формате Apple plist (XML) <-> Hashtable / ArrayList.
-    // dict - Hashtable, array - ArrayList, string, integer - int, real - float, true/false - bool,
-    // date - DateTime, data - byte[]. Load / Save возвращают string.Empty при успехе, иначе текст ошибки.
+    // dict - Hashtable, array - ArrayList, string, integer - int, real - float, true/false - bool.
+    // Load / Save возвращают string.Empty при успехе, иначе текст ошибки.
     public static class PList
     {
         // путь к файлу конфигурации по ее имени ("Player", "Controls/Loc001", "Language/English/Texts")
@@ -38,7 +38,7 @@ namespace ObteRia
             {
                 XmlDocument doc = new XmlDocument();
                 XmlReaderSettings settings = new XmlReaderSettings();
-                settings.DtdProcessing = DtdProcessing.Ignore;
+                settings.ProhibitDtd = false;
                 settings.XmlResolver = null;
                 using (XmlReader reader = XmlReader.Create(url, settings))
                 {
@@ -153,10 +153,6 @@ namespace ObteRia
                     return true;
                 case "false":
                     return false;
-                case "date":
-                    return DateTime.Parse(el.InnerText.Trim(), CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal);
-                case "data":
-                    return Convert.FromBase64String(el.InnerText.Trim());
             }
             throw new FormatException("unknown plist element <" + el.Name + ">");
         }
@@ -172,25 +168,13 @@ namespace ObteRia
                 w.WriteStartElement((bool)value ? "true" : "false");
                 w.WriteEndElement();
             }
-            else if (value is int || value is long || value is short || value is byte || value is uint || value is ushort || value is sbyte)
+            else if (value is int)
             {
-                w.WriteElementString("integer", Convert.ToString(value, CultureInfo.InvariantCulture));
+                w.WriteElementString("integer", ((int)value).ToString(CultureInfo.InvariantCulture));
             }
             else if (value is float)
             {
                 w.WriteElementString("real", ((float)value).ToString("R", CultureInfo.InvariantCulture));
-            }
-            else if (value is double)
-            {
-                w.WriteElementString("real", ((double)value).ToString("R", CultureInfo.InvariantCulture));
-            }
-            else if (value is DateTime)
-            {
-                w.WriteElementString("date", ((DateTime)value).ToUniversalTime().ToString("yyyy-MM-dd'T'HH:mm:ss'Z'", CultureInfo.InvariantCulture));
-            }
-            else if (value is byte[])
-            {
-                w.WriteElementString("data", Convert.ToBase64String((byte[])value));
             }
             else if (value is IDictionary)
             {
@@ -198,7 +182,8 @@ namespace ObteRia
                 ArrayList keys = new ArrayList();
                 foreach (object k in dict.Keys)
                 {
-                    keys.Add(k as string ?? throw new FormatException(path + ": key " + k + " is not a string"));
+                    if (!(k is string)) throw new FormatException(path + ": key " + k + " is not a string");
+                    keys.Add(k);
                 }
                 keys.Sort(StringComparer.Ordinal);
                 w.WriteStartElement("dict");

@@ -22,7 +22,7 @@ namespace ObteRia
         // пользовательский каталог для профилей и сохраненных конфигов - вне данных игры
         public static string GetUserPath()
         {
-            string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create);
+            string local = Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData);
             return Path.Combine(local, "ObteRia").Replace('\\', '/');
         }
 

@@ -30,7 +30,7 @@ namespace ObteRia
         // обои рабочего стола (есть только у Windows)
         public static void SetWallpaper(string path, Style style)
         {
-            if (!OperatingSystem.IsWindows()) return;
+            if (Environment.OSVersion.Platform != PlatformID.Win32NT) return;
             using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Control Panel\Desktop", true))
             {
                 key.SetValue("WallpaperStyle", ((int)style).ToString());
