@@ -6,7 +6,8 @@ namespace UnityEngine
 {
 	public static class Physics
 	{
-		// Every enabled collider of an active scene object hit by the ray, nearest first.
+		// Every enabled collider of an active scene object hit by the ray, the nearest last (Unity promises no order; the
+		// game's callers take the last hit as the one under the cursor).
 		public static RaycastHit[] RaycastAll(Ray ray)
 		{
 			var hits = new List<RaycastHit>();
@@ -17,7 +18,7 @@ namespace UnityEngine
 					if (c is Collider col && !col.destroyed && col.enabled && col.Raycast(ray, out RaycastHit hit))
 						hits.Add(hit);
 			}
-			hits.Sort((a, b) => a.hitDistance.CompareTo(b.hitDistance));
+			hits.Sort((a, b) => b.hitDistance.CompareTo(a.hitDistance));
 			return hits.ToArray();
 		}
 

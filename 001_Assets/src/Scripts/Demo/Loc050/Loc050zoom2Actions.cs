@@ -148,7 +148,7 @@ public class Loc050zoom2Actions : MGActions
 					if(listRaycast.Count>0)
 					{
                         fistTake = true;
-						var path = listRaycast[0].transform.gameObject.name;
+						var path = listRaycast[listRaycast.Count-1].transform.gameObject.name;
                         if (Stat.isDebug && myDebug)
                         {
                             Debug.Log("Под курсором мыши =" + path);
