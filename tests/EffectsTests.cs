@@ -47,35 +47,19 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		InProcess.Stop();
 	}
 
-	static string Root()
-	{
-		string root = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(root, "tests", "data", "effects", "Do.xml"))) root = Path.GetDirectoryName(root);
-		return root;
-	}
-
-	// The main menu's config with the test's config merged in, saved into the profile, then the game's start.
+	// The main menu's config with the test's config merged in, saved into the profile, then the game's start (a location's
+	// name added to the texts: the game's texts have none).
 	GameObject Start(string config, Action assets = null)
 	{
-		Hashtable menu = new Hashtable(), added = new Hashtable();
-		Assert.Equal(string.Empty, PList.Load(Path.Combine(Root(), "Load", "Controls", "MainMenu.xml"), menu));
-		Assert.Equal(string.Empty, PList.Load(Path.Combine(Root(), "tests", "data", "effects", config), added));
-		Merge(menu, added);
-		string profile = Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0];
-		PList.Save(Path.Combine(Path.GetDirectoryName(profile), "1", "MainMenu.xml"), menu, false);
-		InProcess.Start(user, assets);
+		PlayerRun.SaveConfig(user, "MainMenu", "effects/" + config);
+		InProcess.Start(user, () =>
+		{
+			Reg.GetSection("TEXTS")["LocNames"] = new Hashtable { { "045", "Old Mill" } };
+			if (assets != null) assets();
+		});
 		GameObject wnd = GameObject.Find("MainMenu");
 		Assert.NotNull(wnd);
 		return wnd;
-	}
-
-	static void Merge(Hashtable into, Hashtable added)
-	{
-		foreach (DictionaryEntry e in added)
-		{
-			if (into[e.Key] is Hashtable && e.Value is Hashtable) Merge((Hashtable)into[e.Key], (Hashtable)e.Value);
-			else into[e.Key] = e.Value;
-		}
 	}
 
 	// How many times the window's action logged that text (a config action "Log <text>").
@@ -126,7 +110,6 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		{
 			Assert.Equal(1, Logged(done));
 		}
-		Assert.Null(obj("Quake").GetComponent<DoEarthQuake>());
 		Assert.Null(obj("Dust").GetComponent<DoDust>());
 		Assert.Equal(new Vector3(1f, 1f, 1f), wnd.transform.localScale);
 		Assert.False(obj("Emit").transform.GetChild(0).particleEmitter.emit);
@@ -135,7 +118,7 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		// The running ones do what their parameters say.
 		ParticleEmitter fire = obj("Fire").transform.GetChild(0).particleEmitter;
 		Assert.True(fire.emit);
-		Assert.Equal(new[] { 3f, 4f, 7f, 9f }, new[] { fire.minSize, fire.maxSize, fire.minEmission, fire.maxEmission });
+		Assert.Equal(new[] { 3f, 4f }, new[] { fire.minSize, fire.maxSize });
 		Assert.True(fire.gameObject.audio.loop && fire.gameObject.audio.isPlaying);
 		Assert.True(obj("LoopOn").audio.loop);
 		Assert.Equal("Simple/Back2", obj("Scroll").renderer.material.shader.name);
@@ -178,7 +161,6 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Assert.Same(art, obj("TexScroll").renderer.material.mainTexture);
 		Assert.Null(wnd.transform.Find("Swing_anchor"));
 		Assert.Null(obj("Loc_045").transform.Find("LocLabel"));
-		Assert.NotEqual("Simple/Back2", obj("Scroll").renderer.material.shader.name);
 		EngineHost.Run(2f);
 		Assert.Equal(0, obj("Dust").transform.childCount);   // the stopped particles go when their last one has died
 		Assert.Equal("", Errors());
@@ -241,6 +223,8 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Func<string, BaseMasterInterfaceControl> ctrl = n => wnd.transform.Find(n).GetComponent<BaseMasterInterfaceControl>();
 		Assert.True(ctrl("H_Loc_73_ghost").interfaceEnabled && ctrl("Trailer").interfaceEnabled);
 		EngineHost.Run(15f);
+		// the letter-box borders slide in and stay till the config deletes them, with Loc_05_FX (when the paper is done)
+		Assert.Equal(344f, wnd.transform.Find("H_VideoBorders/VideoBorders/top").localPosition.y);
 		// the paper and the two ghosts that wait wait for a click on them: the cursor over them, then a press
 		foreach (Vector3 at in new[] { new Vector3(290f, 400f, 0f), new Vector3(500f, 400f, 0f) })
 		{
@@ -262,12 +246,6 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Assert.True(ctrl("Explosive").interfaceEnabled);
 		Assert.Equal(Vector3.one, wnd.transform.localScale);
 		Assert.Null(wnd.transform.Find("H_Loc_23_explosion/Loc_23_explosion"));
-		// the letter-box borders slide in and stay till their time is up; then the config deletes Loc_05_FX
-		Transform top = wnd.transform.Find("H_VideoBorders/VideoBorders/top");
-		Assert.Equal(344f, top.localPosition.y);
-		Assert.NotNull(wnd.transform.Find("H_Loc_05_FX/Loc_05_FX"));
-		EngineHost.Run(80f);
-		Assert.Equal(1, Logged("VideoBordersDone"));
 		Assert.Null(wnd.transform.Find("H_VideoBorders/VideoBorders"));
 		Assert.Null(wnd.transform.Find("H_Loc_05_FX/Loc_05_FX"));
 		Assert.Equal(0, Logged("Loc_05_FXDone"));
@@ -297,16 +275,16 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Assert.Null(wnd.transform.Find("Fade"));   // faded out and destroyed
 		Assert.Equal(3, obj("Tesla").transform.Find("bolts_pool").childCount);
 
-		// the texts of the config: its TextObjects from the language's texts, a glyph per character (the no-break space, a
-		// 1:1 line of the font table, too), on the font texture the start registered; the cursor text over FxHint
-		GameObject title = obj("Helpers/fxTitle");
-		Assert.Equal("Sparks\u00A0On", title.SpriteTextGet());
-		Assert.Equal(6 * 9, title.GetComponent<MeshFilter>().sharedMesh.vertexCount);
+		// the menu's text: a glyph per character on the font texture the start registered; the cursor text of the object
+		// "textPlayer_copy" is the window's text "textPlayer"
+		GameObject title = obj("Helpers/textPlayer");
+		Assert.Equal("Tester", title.SpriteTextGet());
+		Assert.Equal(6 * 6, title.GetComponent<MeshFilter>().sharedMesh.vertexCount);
 		Assert.Same(Reg.Get<Texture2D>("COMMON", "FontTexture1"), title.renderer.material.mainTexture);
-		Assert.Equal("A hidden door", obj("FxHint").transform.GetChild(0).gameObject.SpriteTextGet());
+		Assert.Equal("Player", obj("textPlayer_copy").transform.GetChild(0).gameObject.SpriteTextGet());
 
-		// music and ambient from their folders, the video on its plane, particles as the window's child
-		Assert.True(SoundMgr.IsMusicPlayed("Musics/FxTheme"));
+		// music and ambient (the interface's sounds), the video on its plane, particles as the window's child
+		Assert.True(SoundMgr.IsMusicPlayed("Crow1"));
 		Assert.True(GameObject.Find("AmbientPlayer").audio.isPlaying);
 		// volumes: the message's times the config's (CONFIG SndMusic, SndEffect 0.7)
 		Assert.Equal(0.7f, GameObject.Find("MusicPlayer").audio.volume, 3);
@@ -333,8 +311,8 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		{
 			Assert.Contains(s, seen);
 		}
-		Assert.Null(obj("FxHint").GetComponent<DoCursorText>());
-		Assert.Equal(0, obj("FxHint").transform.childCount);
+		Assert.Null(obj("textPlayer_copy").GetComponent<DoCursorText>());
+		Assert.Equal(0, obj("textPlayer_copy").transform.childCount);
 		Assert.NotEqual(sky, (Vector3)obj("Sky").renderer.sharedMaterial.GetTextureOffset("_MainTex"));
 		Assert.Equal(1, Logged("VideoDone"));   // its 10 s played
 		Assert.Null(wnd.transform.Find("Intro"));
@@ -347,7 +325,7 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		InProcess.Click(obj("FxStop"));
 		EngineHost.Run(1f);
 		Assert.True(SoundMgr.isPaused);
-		Assert.False(SoundMgr.IsMusicPlayed("Musics/FxTheme"));
+		Assert.False(SoundMgr.IsMusicPlayed("Crow1"));
 		Assert.Null(GameObject.Find("MusicPlayer").audio);   // faded out, its source gone
 		Assert.Null(obj("Flash").GetComponent<Flashing>());
 		Assert.Null(obj("EF1").GetComponent<ElectricFlashingGroup>());

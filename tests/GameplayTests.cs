@@ -57,7 +57,7 @@ public class GameplayTests
 			var run = Play(user, Concat(SkipStream, new[] {
 				"click Loc_001/toZoom", "wait 1.01", "click Loc_001zoom1/close", "wait 1.02",
 				"click Loc_001/toZoom", "wait 1.03", "click Loc_001zoom1/coin", "wait 1.04", "click FoundedItems/Ok", "wait 1.05",
-				"key Escape" }));
+				"key Escape", "key escape" }));
 			// a scene comes through the black plane, with the HUD under it
 			Assert.Contains("see Main Object/BlackPlane", run["click MainMenu/Play"]);
 			Assert.Contains("see Console/border_Right/btn_Hint", run["wait 1"]);
@@ -73,8 +73,10 @@ public class GameplayTests
 			Assert.DoesNotContain("see Loc_001zoom1/", run["wait 1.05"]);
 			Assert.DoesNotContain("see FoundedItems/", run["wait 1.05"]);
 			Assert.Contains("see Loc_001/Back", run["wait 1.05"]);
-			// Escape in a location pauses the game
+			// Escape in a location pauses the game; Escape again goes back
 			Assert.Contains("see GamePause/Continue", run["key Escape"]);
+			Assert.DoesNotContain("see GamePause", run["key escape"]);
+			Assert.Contains("see Loc_001/Back", run["key escape"]);
 
 			Assert.Contains("<string>Loc_001</string>", File.ReadAllText(Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0]));
 			Assert.True(File.Exists(ProfileFile(user, "Loc_001zoom1")));

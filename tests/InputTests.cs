@@ -33,15 +33,6 @@ public class InputTests : System.IDisposable
 		return root;
 	}
 
-	static void Merge(Hashtable into, Hashtable added)
-	{
-		foreach (DictionaryEntry e in added)
-		{
-			if (into[e.Key] is Hashtable && e.Value is Hashtable) Merge((Hashtable)into[e.Key], (Hashtable)e.Value);
-			else into[e.Key] = e.Value;
-		}
-	}
-
 	// A profile whose saved main menu config is the original with tests/data/input/<file> added; then the run.
 	Dictionary<string, string> RunMenu(string file, params string[] lines)
 	{
@@ -51,12 +42,7 @@ public class InputTests : System.IDisposable
 	Dictionary<string, string> RunMenuWith(string args, string file, params string[] lines)
 	{
 		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Nowhere");
-		Hashtable config = new Hashtable(), added = new Hashtable();
-		Assert.Equal(string.Empty, PList.Load(Path.Combine(Root(), "Load", "Controls", "MainMenu.xml"), config));
-		Assert.Equal(string.Empty, PList.Load(Path.Combine(Root(), "tests", "data", "input", file), added));
-		Merge(config, added);
-		string profile = Directory.GetFiles(user, "_1_*.xml", SearchOption.AllDirectories)[0];
-		PList.Save(Path.Combine(Path.GetDirectoryName(profile), "1", "MainMenu.xml"), config, false);
+		PlayerRun.SaveConfig(user, "MainMenu", "input/" + file);
 		return PlayerRun.RunWith(args, user, lines);
 	}
 

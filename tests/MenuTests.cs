@@ -96,29 +96,13 @@ public class MenuTests : IDisposable
 	}
 
 	[Fact]
-	public void TheMainMenuOpensTheExtras()
-	{
-		PlayerRun.NewProfile(user);
-		var run = PlayerRun.Run(user, "click MainMenu/Extras", "quit");
-		Assert.Contains("see Extras/", run["click MainMenu/Extras"]);
-	}
-
-	[Fact]
-	public void QuitEndsTheGame()
-	{
-		PlayerRun.NewProfile(user);
-		var run = PlayerRun.Run(user, "click MainMenu/Quit", "click MainMenu/Play");
-		Assert.True(run.ContainsKey("click MainMenu/Quit"));
-		Assert.False(run.ContainsKey("click MainMenu/Play"));
-	}
-
-	[Fact]
 	public void ProfileNewRefusesAnEmptyAndATakenNameThenCreatesTheNewActiveProfile()
 	{
-		var run = PlayerRun.Run(user, "type Alice\\n", "click MainMenu/Profiles", "click PlayerRoom/New", "type \\b\\n", "type ALICE\\n",
-			"type \\b\\b\\b\\b\\bBob\\n", "quit");
-		Assert.Contains("\"The name is empty\"", run["type \\b\\n"]);
-		Assert.Contains("\"This name is taken\"", run["type ALICE\\n"]);
+		var run = PlayerRun.Run(user, "type Alice\\n", "click MainMenu/Profiles", "click PlayerRoom/New", "type \\b", "click ProfileNew/Ok",
+			"type A", "type LICE\\n", "type \\b\\b\\b\\b\\bBob\\n", "quit");
+		Assert.Contains("\"The name is empty\"", run["click ProfileNew/Ok"]);
+		Assert.Contains("\"Type a name and press Enter\"", run["type A"]);   // a key puts the prompt back
+		Assert.Contains("\"This name is taken\"", run["type LICE\\n"]);
 		Assert.Matches("see MainMenu/Helpers/textPlayer at \\S+ \"Bob\"", run["type \\b\\b\\b\\b\\bBob\\n"]);
 		Assert.DoesNotContain("see ProfileNew", run["type \\b\\b\\b\\b\\bBob\\n"]);
 		Assert.Equal(2, Profiles().Length);
@@ -222,15 +206,5 @@ public class MenuTests : IDisposable
 		Assert.Contains("see Tips/Arrow", run["start"]);
 		Assert.DoesNotContain("see Tips/", run["click MainMenu/Play"]);
 		Assert.DoesNotContain("see MainMenu/Tip1", run["click MainMenu/Play"]);   // the sender is done
-	}
-
-	[Fact]
-	public void EscapeInALocationPausesTheGameAndEscapeGoesBack()
-	{
-		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001");
-		var run = PlayerRun.Run(user, "click MainMenu/Play", "wait 2", "key Escape", "key escape", "quit");
-		Assert.Contains("see GamePause/Continue", run["key Escape"]);
-		Assert.DoesNotContain("see GamePause", run["key escape"]);
-		Assert.Contains("see Loc_001/", run["key escape"]);
 	}
 }

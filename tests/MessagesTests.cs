@@ -47,15 +47,6 @@ public class MessagesTests
 		return h;
 	}
 
-	static void Merge(Hashtable into, Hashtable added)
-	{
-		foreach (DictionaryEntry e in added)
-		{
-			if (into[e.Key] is Hashtable && e.Value is Hashtable) Merge((Hashtable)into[e.Key], (Hashtable)e.Value);
-			else into[e.Key] = e.Value;
-		}
-	}
-
 	static Hashtable Control(string user, string name)
 	{
 		return (Hashtable)((Hashtable)Load(Saved(user, "MainMenu.xml"))["InterfaceControls"])[name];
@@ -133,9 +124,7 @@ public class MessagesTests
 		try
 		{
 			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_001");
-			Hashtable config = Load(Path.Combine(Path.GetDirectoryName(Data("Loc_001.xml")), "..", "..", "..", "Load", "Controls", "Loc_001.xml"));
-			Merge(config, Load(Data("Loc_001.xml")));
-			PList.Save(Saved(user, "Loc_001.xml"), config, false);
+			PlayerRun.SaveConfig(user, "Loc_001", "messages/Loc_001.xml");
 			Hashtable key = new Hashtable { { "OrderNumber", 1 }, { "OneShot", true }, { "UseCount", 1 } }, coin = (Hashtable)key.Clone();
 			coin["OrderNumber"] = 2;
 			PList.Save(Saved(user, "Objects.xml"), new Hashtable { { "Enable", new Hashtable { { "Key", key }, { "Coin", coin } } }, { "OrderNumber", 2 } }, false);

@@ -3,7 +3,9 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Runtime.CompilerServices;
 using ObteRia;
+using Xunit;
 
 // Runs the player (stubs/Player) as its own process on a script of input lines, with the user folder (XDG_DATA_HOME)
 // in userDir, and splits what it printed into one block per line ("> line" and what the player saw after it).
@@ -58,5 +60,27 @@ public static class PlayerRun
 		PList.Load(file, player);
 		for (int i = 0; i + 1 < playerValues.Length; i += 2) player[playerValues[i]] = playerValues[i + 1];
 		PList.Save(file, player, false);
+	}
+
+	// The window's config (Load/Controls/<window>.xml) with the test data tests/data/<data> added to it dict by dict,
+	// saved into the profile as the window's saved config, which BaseControl.LoadConfig reads.
+	public static void SaveConfig(string userDir, string window, string data, [CallerFilePath] string src = "")
+	{
+		string tests = Path.GetDirectoryName(src);
+		Hashtable config = new Hashtable(), added = new Hashtable();
+		Assert.Equal(string.Empty, PList.Load(Path.Combine(tests, "..", "Load", "Controls", window + ".xml"), config));
+		Assert.Equal(string.Empty, PList.Load(Path.Combine(tests, "data", data), added));
+		Merge(config, added);
+		string profile = Directory.GetFiles(userDir, "_1_*.xml", SearchOption.AllDirectories)[0];
+		PList.Save(Path.Combine(Path.GetDirectoryName(profile), "1", window + ".xml"), config, false);
+	}
+
+	static void Merge(Hashtable into, Hashtable added)
+	{
+		foreach (DictionaryEntry e in added)
+		{
+			if (into[e.Key] is Hashtable && e.Value is Hashtable) Merge((Hashtable)into[e.Key], (Hashtable)e.Value);
+			else into[e.Key] = e.Value;
+		}
 	}
 }

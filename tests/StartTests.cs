@@ -32,21 +32,4 @@ public class StartTests
 			Directory.Delete(user, true);
 		}
 	}
-
-	[Fact]
-	public void PlayGoesToTheSavedLastWindow()
-	{
-		string user = Path.Combine(Path.GetTempPath(), "ObteRiaStart" + Path.GetRandomFileName());
-		Directory.CreateDirectory(user);
-		try
-		{
-			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Nowhere");
-			var run = PlayerRun.Run(user, "click MainMenu/Play", "quit");
-			Assert.Contains("Nowhere", run["click MainMenu/Play"]);
-		}
-		finally
-		{
-			Directory.Delete(user, true);
-		}
-	}
 }

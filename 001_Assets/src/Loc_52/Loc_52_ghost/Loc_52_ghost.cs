@@ -230,7 +230,6 @@ public class Loc_52_ghost : FXPrefab
 
     void End()
     {
-        startUpdate = false;
         ctrl.DisableIfInterface();
     }
 }

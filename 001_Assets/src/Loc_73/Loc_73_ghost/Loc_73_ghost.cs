@@ -184,7 +184,6 @@ public class Loc_73_ghost : FXPrefab
 
     void End()
     {
-        startUpdate = false;
         ctrl.DisableIfInterface();
         CallbackAction();
     }

@@ -64,6 +64,7 @@ public class VideoBorders : FXPrefab
     
     protected override void OnKill()
     {
+        StartCoroutine("DoAnimate");
     }
 
     protected override void OnClick()
@@ -75,7 +76,6 @@ public class VideoBorders : FXPrefab
         startUpdate = false;
         Start2();
         startUpdate = true;
-        StartCoroutine("DoAnimate");
     }
 
 

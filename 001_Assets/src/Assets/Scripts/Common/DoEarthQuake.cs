@@ -69,7 +69,7 @@ public class DoEarthQuake : Do
 		iTween.ScaleTo(wnd.gameObject, iTween.Hash("scale", new Vector3(1, 1, 1), "time", timeD, "easetype", iTween.EaseType.easeOutQuad));
 		yield return new WaitForSeconds(time);
 
-		Kill();
+		OnKill();
 	}
 
 	protected override void OnKill()

@@ -61,8 +61,6 @@ public class DoFireLoop : Do
 
         _particles.particleEmitter.minSize = minSize;
         _particles.particleEmitter.maxSize = maxSize;
-        _particles.particleEmitter.minEmission = minEmission;
-        _particles.particleEmitter.maxEmission = maxEmission;
 
 		_particles.transform.localScale = new Vector3(scaleX, scaleY, 1);
 

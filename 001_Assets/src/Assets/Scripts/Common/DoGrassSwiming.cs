@@ -75,7 +75,7 @@ public class DoGrassSwiming : Do
         currentVertices = _mesh.vertices;
 	}
 
-    protected override void OnUpdate()
+    void Update()
     {
 
         if (Time.time - locTimerC > 0.05f)

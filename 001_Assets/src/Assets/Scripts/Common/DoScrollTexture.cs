@@ -7,7 +7,6 @@ public class DoScrollTexture : Do
 	private Material mat = null;
 	private Texture2D tex1 = null;
 	private Texture2D tex2 = null;
-	private Material matOld = null;
 
 	public string texName = "Sky";
 	public float scrollSpeedX = 0.02f;
@@ -91,7 +90,7 @@ public class DoScrollTexture : Do
 			mat = new Material(Shader.Find("Simple/Back"));
 			break;
 		}
-		matOld = renderer.material;
+		Destroy(renderer.material);
 		renderer.material = mat;
 
 		mat.SetTexture("_SecondTex", tex2);
@@ -123,7 +122,7 @@ public class DoScrollTexture : Do
 	protected override void OnKill()
 	{
 		Destroy(mat);
-		renderer.material = matOld;
+		renderer.material = renderer.material;
 		CallbackAction();
 	}
 }

@@ -7,7 +7,7 @@ using ObteRia;
 /// <summary>
 /// Основа эффектов "Do*", которые контрол подключает к объекту по имени (сообщения Plug / Unplug, частицы CreateChild):
 /// SetCallback (необязательно) -> Parse -> Init -> OnUpdate каждый кадр -> Kill.
-/// Многие наследники объявляют свой Update, поэтому OnUpdate вызывается из сопрограммы, а не из Update.
+/// Наследник со своим Update (DoGrassSwiming) скрывает Update основы, как в Unity; после Kill компонент выключен.
 /// </summary>
 public class Do : MonoBehaviour
 {
@@ -17,7 +17,6 @@ public class Do : MonoBehaviour
 	private string	_callbackAction;
 	private bool	_inited;
 	private bool	_killed;
-	private float	_updateTime = -1f;
 
 	#region Life cycle
 
@@ -55,12 +54,10 @@ public class Do : MonoBehaviour
 		_inited = true;
 
 		OnInit();
-
-		if (!_killed) StartCoroutine(UpdateCor());
 	}
 
 	/// <summary>
-	/// Конец эффекта: OnKill и удаление компонента (один раз).
+	/// Конец эффекта: OnKill, компонент выключен (свой Update наследника больше не идёт) и удалён (один раз).
 	/// </summary>
 	public void Kill()
 	{
@@ -69,6 +66,7 @@ public class Do : MonoBehaviour
 
 		OnKill();
 
+		enabled = false;
 		Destroy(this);
 	}
 
@@ -126,26 +124,9 @@ public class Do : MonoBehaviour
 
 	#region Update
 
-	private void OnEnable()
+	private void Update()
 	{
-		// сопрограммы останавливаются вместе с объектом - возобновляем
-		if (_inited && !_killed) StartCoroutine(UpdateCor());
-	}
-
-	private IEnumerator UpdateCor()
-	{
-		while (!_killed)
-		{
-			yield return null;
-
-			if (_killed) yield break;
-
-			// не больше одного раза за кадр
-			if (_updateTime == Time.time) continue;
-			_updateTime = Time.time;
-
-			OnUpdate();
-		}
+		if (_inited && !_killed) OnUpdate();
 	}
 
 	#endregion

@@ -239,7 +239,6 @@ public class Loc_101_ghost : FXPrefab
     //ЭНд фила/фкешена!
     void End()
     {
-        startUpdate = false;
 
         ctrl.DisableIfInterface();
 

@@ -211,7 +211,6 @@ public class Loc_17_ghost : FXPrefab
     //ЭНд фила/фкешена!
     void End()
     {
-        startUpdate = false;
 
         ctrl.DisableIfInterface();
 

@@ -218,7 +218,6 @@ public class Loc_05_ghost : FXPrefab
     //ЭНд фила/фкешена!
     void End()
     {
-        startUpdate = false;
         ctrl.DisableIfInterface();
 
         CallbackAction();

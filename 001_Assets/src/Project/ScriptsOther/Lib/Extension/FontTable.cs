@@ -219,7 +219,7 @@ public class FontDict
                     if (frase[0] != null && frase[1] != null)
                     {
                         // Записываем сразу 1X1
-                        Set(frase[0], new string[] { frase[1], string.Empty });
+                        Set(frase[0], frase[1]);
                     }
                 }
 

@@ -60,7 +60,6 @@ startUpdate=true;
 	
 	void End()
 	{
-		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

@@ -138,7 +138,6 @@ startUpdate=true;
 	
 	void End()
 	{
-		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

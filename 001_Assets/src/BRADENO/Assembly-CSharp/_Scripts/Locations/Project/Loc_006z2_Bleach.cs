@@ -89,7 +89,6 @@ startUpdate=true;
 	
 	void End()
 	{
-		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

@@ -290,7 +290,6 @@ startUpdate=true;
 	
 	void End()
 	{
-		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

@@ -213,7 +213,6 @@ startUpdate=true;
 	
 	void End()
 	{
-		startUpdate=false;
 		ctrl.DisableIfInterface();
 		CallbackAction();
 	}

@@ -1736,7 +1736,7 @@ if(go.transform.parent != null && go.transform.parent.name == go.name + "_Anchor
       }
       return;
     }
-    Hashtable prmsPairs = (prms["ParametersPairs"] ?? prms["Pairs"]) as Hashtable;  // пары из Parameters разбираются в "Pairs"
+    Hashtable prmsPairs = prms["ParametersPairs"] as Hashtable;
     if(prmsPairs == null){
       if(Stat.isDebug){
         Debug.LogWarning("paramHash[ParametersPairs] in VertexSwiming for " + iName + " is null!");
@@ -1787,7 +1787,7 @@ if(go.transform.parent != null && go.transform.parent.name == go.name + "_Anchor
       }
       return;
     }
-    Hashtable prmsPairs = (prms["ParametersPairs"] ?? prms["Pairs"]) as Hashtable;
+    Hashtable prmsPairs = prms["ParametersPairs"] as Hashtable;
     if(prmsPairs == null){
       return;
     }
