@@ -171,7 +171,9 @@ public class Loc102zoom3Actions: MonoBehaviour
 		if (!correct)
 		{
 			this.curStep = -1;
+			Array.Clear(this.curId, 0, this.curId.Length);
 			this._windowControl.CallAction("DoReset");
+			this.SaveToConfig();
 		}
 		else if (this.curStep == 4)
 		{
@@ -279,9 +281,8 @@ public class Loc102zoom3Actions: MonoBehaviour
 		}
 		
 
-		if (this.curStep != -1)
 		{
-			ArrayList arrSave = new ArrayList(this.curStep);
+			ArrayList arrSave = new ArrayList(this.curStep + 1);
 
 			for (int i = 0; i <= this.curStep; i++)
 			{
