@@ -523,7 +523,7 @@ public class SoundMgr : MonoBehaviour {
 		//>>> Play sound
 		float playTime = 0f;
 		if (sndElement != null) {
-			if (asr.clip != sndElement.snd) {
+			if (!loop || asr.clip != sndElement.snd) {
 				if (sndElement.snd != null) {
 					
 					if (asr.isPlaying) {
