@@ -431,8 +431,9 @@ public class Loc057Actions : MGActions
 					{
 						if (newChip.listEnergo.Contains(chip))
 						{
-							newChip.SetBoltCount(1);
 							newChip.listEnergo.Remove(chip);
+							if (newChip.listEnergo.Count == 0)
+								newChip.SetBoltCount(1);
 						}
 					}
 				}
@@ -745,6 +746,8 @@ public class Loc057Actions : MGActions
 			StartCoroutine(PutChip(chip, false));
 			chip.listBusy.Clear();
 			chip.listEnergo.Clear();
+			if (chip.type == ChipType.red)
+				chip.boltCount = 1;
 		}
 		SaveToConfig();
 	}
