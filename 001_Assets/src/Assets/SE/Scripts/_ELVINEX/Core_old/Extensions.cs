@@ -168,7 +168,7 @@ namespace ObteRia
             Mesh mesh = go.GetSharedMesh();
             if (mesh == null) return vec;
             Vector3 scale = go.transform.lossyScale;
-            vec = Vector3.Scale(mesh.bounds.min + go.transform.position, scale);
+            vec = Vector3.Scale(mesh.bounds.min, scale) + go.transform.position;
             return vec;
         }
         
@@ -182,7 +182,7 @@ namespace ObteRia
             Mesh mesh = go.GetSharedMesh();
             if (mesh == null) return vec;
             Vector3 scale = go.transform.lossyScale;
-            vec = Vector3.Scale(mesh.bounds.max + go.transform.position, scale);
+            vec = Vector3.Scale(mesh.bounds.max, scale) + go.transform.position;
             return vec;
         }
         
