@@ -5,6 +5,7 @@ using System.Collections;
 public class DoScrollTexture : Do
 {
 	private Material mat = null;
+	private Material origMat = null;
 	private Texture2D tex1 = null;
 	private Texture2D tex2 = null;
 
@@ -90,7 +91,7 @@ public class DoScrollTexture : Do
 			mat = new Material(Shader.Find("Simple/Back"));
 			break;
 		}
-		Destroy(renderer.material);
+		origMat = renderer.material;
 		renderer.material = mat;
 
 		mat.SetTexture("_SecondTex", tex2);
@@ -121,8 +122,9 @@ public class DoScrollTexture : Do
 
 	protected override void OnKill()
 	{
+		if (origMat != null)
+			renderer.material = origMat;
 		Destroy(mat);
-		renderer.material = renderer.material;
 		CallbackAction();
 	}
 }
