@@ -10,7 +10,7 @@ public class ElectricFlashingGroup:MonoBehaviour
 
 	public float minOnTime = 2.0f;
 	public float flashAlpha = 0.8f;
-	public GameObject prefabSparks = Resources.Load("Particles/Sparks") as GameObject;
+	public GameObject prefabSparks;
 	public Vector2 sparksPos = Vector2.zero;
 	public float blinkTime = 0.01f;
 	
@@ -18,6 +18,7 @@ public class ElectricFlashingGroup:MonoBehaviour
 	{
 		_iFlashing = false;
 		_nextTime =  Time.time;
+		if (prefabSparks == null) prefabSparks = Resources.Load("Particles/Sparks") as GameObject;
 	}
 	
 	public void Stop()
