@@ -650,6 +650,7 @@ public class Loc007Actions : MGActions
                 foreach (Place pl in _placeList) {
                     if (!pl.isNull && pl.chip == chip) {
                         pl.isNull = true;
+                        pl.chip = null;
                     }
                 }
                 chip.curPos = chip.initPos;
