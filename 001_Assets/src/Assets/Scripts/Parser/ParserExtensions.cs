@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using ObteRia;
 
@@ -81,7 +82,7 @@ public static class ParserExtensions{
             break;
         default:
             float auxFloat;
-            if(strParam[i].Contains(".") && float.TryParse(strParam[i],out auxFloat)){
+            if(strParam[i].Contains(".") && float.TryParse(strParam[i], NumberStyles.Float, CultureInfo.InvariantCulture, out auxFloat)){
                 objParam[p] = auxFloat;
             }
             if(strParam[i].ToLower() == "true"){
