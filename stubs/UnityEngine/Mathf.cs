@@ -24,9 +24,11 @@ namespace UnityEngine
 			return value;
 		}
 
+		public static int Clamp(int value, int min, int max) { return value < min ? min : value > max ? max : value; }
+
 		internal static float Clamp01(float value) { return Clamp(value, 0f, 1f); }
 
-		internal static float Repeat(float t, float length)
+		public static float Repeat(float t, float length)
 		{
 			return t - (float)Math.Floor(t / length) * length;
 		}

@@ -316,7 +316,7 @@ public static class Sprt
 		Transform tt = to.transform;
 		for (int i = 0; i < target.Length; i++)
 		{
-			target[i] = from.transform.InverseTransformPoint(tt.position + Vector3.Scale(tt.lossyScale, target[i]));
+			target[i] = from.transform.InverseTransformPoint(tt.TransformPoint(target[i]));
 		}
 		VertexTween tw = from.GetComponent<VertexTween>();
 		if (tw == null) tw = from.AddComponent<VertexTween>();
@@ -329,8 +329,8 @@ public static class Sprt
 	{
 		if (toMaterial)
 		{
-			go.renderer.material.mainTextureScale = tileSize;
-			go.renderer.material.mainTextureOffset = offset;
+			go.renderer.sharedMaterial.mainTextureScale = tileSize;
+			go.renderer.sharedMaterial.mainTextureOffset = offset;
 			return;
 		}
 		Mesh mesh = go.GetComponent<MeshFilter>().mesh;
@@ -370,8 +370,8 @@ public static class Sprt
 		if (u1 <= u0 || w1 <= w0) return;
 
 		// непрозрачные пиксели внутри
-		int px0 = System.Math.Clamp((int)(u0 * tex.width), 0, tex.width - 1), px1 = System.Math.Clamp((int)(u1 * tex.width) - 1, 0, tex.width - 1);
-		int py0 = System.Math.Clamp((int)(w0 * tex.height), 0, tex.height - 1), py1 = System.Math.Clamp((int)(w1 * tex.height) - 1, 0, tex.height - 1);
+		int px0 = Mathf.Clamp((int)(u0 * tex.width), 0, tex.width - 1), px1 = Mathf.Clamp((int)(u1 * tex.width) - 1, 0, tex.width - 1);
+		int py0 = Mathf.Clamp((int)(w0 * tex.height), 0, tex.height - 1), py1 = Mathf.Clamp((int)(w1 * tex.height) - 1, 0, tex.height - 1);
 		int minX = int.MaxValue, maxX = -1, minY = int.MaxValue, maxY = -1;
 		for (int y = py0; y <= py1; y++)
 		{
