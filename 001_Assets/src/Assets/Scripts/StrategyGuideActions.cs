@@ -348,7 +348,7 @@ public class StrategyGuideActions : MGActions
 			int pict = PageToPict(i);
 			
 			if (!loadPict.ContainsKey(pict)) {
-				yield return LoadPagePicts(pict);
+				yield return StartCoroutine(LoadPict(pict));
 			}
 
 			if (loadPict.ContainsKey(pict)) {
