@@ -64,16 +64,20 @@ public class TipsActions:MonoBehaviour {
     Debug.Log("Tips - FarClick");
     if(WindowMgr.CheckVizibility("Tips")) {
       Msg.Call("FarClickPlainDisable");
-      _senderCtrl.ChangeEnabled(false,false,false,true,true);
+      if(_senderCtrl!=null) {
+        _senderCtrl.ChangeEnabled(false,false,false,true,true);
+      }
       _windowControl.HideTipsAndSwitch();
     }
   }
 
   private void TipsHandler() {
-    Debug.Log("Tips - TipsHandler Sender="+_senderCtrl.iName);
+    Debug.Log("Tips - TipsHandler Sender="+(_senderCtrl!=null?_senderCtrl.iName:"null"));
     if(WindowMgr.CheckVizibility("Tips")) {
       Msg.Call("FarClickPlainDisable");
-      _senderCtrl.ChangeEnabled(false,false,false,true,true);
+      if(_senderCtrl!=null) {
+        _senderCtrl.ChangeEnabled(false,false,false,true,true);
+      }
       WindowMgr.GetCurrentWindowControl().HideTips();
     }
   }
