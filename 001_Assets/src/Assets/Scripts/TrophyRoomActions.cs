@@ -58,6 +58,9 @@ public class TrophyRoomActions:MonoBehaviour {
 //----
 
   private void SetFromConfig(object paramHash) {
+    if(_order==null) {
+      _order=new ArrayList();
+    }
     if(_windowControl.iConfig.Contains("Saved")) {
       Hashtable konfig=(Hashtable)_windowControl.iConfig["Saved"];
       if(konfig.Contains("Order")) {
