@@ -282,6 +282,7 @@ public class HOActions : MonoBehaviour {
                     if (Stat.isDebug) {
                         Debug.LogError("!!! Too many iterations for random select of sets for hidden object game");
                     }
+                    break;
                 }
             }
             savedHash["CurrentHOSet"] = _hoSet;
