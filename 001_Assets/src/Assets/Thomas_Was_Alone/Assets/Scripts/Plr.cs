@@ -208,7 +208,7 @@ namespace ObteRia
         _files[index] = _files[index].Substring(2);
         names[pos-1]  = FileToName(_files[index]);
         if (Stat.isDebug) Debug.Log("Player " + pos + ": " + names[pos - 1] + " active: " + active);
-        return true;
+        return active;
       }
       return  false;
     }
