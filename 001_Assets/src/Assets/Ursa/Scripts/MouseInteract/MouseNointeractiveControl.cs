@@ -38,8 +38,9 @@ public class MouseNointeractiveControl : MouseInteractiveControl
 			BaseWindowControl.CallToWindow(wName, "Console", "HideThought", pack);
 		}
 
-		if (Cur.GetPlugObjectName() != string.Empty)
-		GetWindowControl().ObjectToInventory();
+		BaseWindowControl plugWic = GetWindowControl();
+		if (plugWic != null && Cur.GetPlugObjectName() != string.Empty)
+		plugWic.ObjectToInventory();
 	}
 
 	protected override	void	MyMouseUp()
