@@ -1620,10 +1620,15 @@ namespace ObteRia
                 }
             }
             if (isSaved) {
-                ctrl.iConfig.Add(stateName, objName);
+                ctrl.iConfig[stateName] = objName;
                 SaveConfig();
             }
             state = stateName.EnumParse<InterfaceState>();
+            if (ctrl.iObjects.ContainsKey(state)) {
+                ctrl.DisableStateGO(ctrl.iObjects[state]);
+                ctrl.DisableInteractiveStateGO(state, ctrl.iObjects[state]);
+                ctrl.iObjects.Remove(state);
+            }
             ctrl.AddStateGO(state, objObj);
             if (ctrl.interfaceEnabled) {
                 ctrl.TuneupStateGO(state);
