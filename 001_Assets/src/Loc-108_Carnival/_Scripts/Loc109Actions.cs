@@ -216,7 +216,9 @@ public class Loc109Actions : MonoBehaviour
 	{
 		_chipMove = chipNum;
 		ShiftChips(_chipMove);
-		_moveOffset = _chips[_chipMove].currPos - Cur.worldPos;
+		Vector2 wp2 = Cur.worldPos;
+		wp2 = gameObject.transform.InverseTransformPoint(wp2);
+		_moveOffset = (Vector2)_chips[_chipMove].currPos - wp2;
 	}
 
 	void RotateGear(int fromStep, int toStep, bool quick = false)
