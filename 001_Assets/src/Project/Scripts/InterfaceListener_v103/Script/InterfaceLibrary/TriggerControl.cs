@@ -279,7 +279,7 @@ public class TriggerControl : MasterInterfaceControl
             }
 
 
-            if (_save)
+            if (_save && interfaceEnabled && interfaceInteractive)
             {
                 // Сохраняем последние значения
                 savedHash.AddEx("Count", curCount);
