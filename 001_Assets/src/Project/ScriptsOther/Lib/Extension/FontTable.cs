@@ -367,7 +367,7 @@ public class SpriteFontDecode
         }
 
         // Поиск по тегам в файле языка (H)
-        string[] cd = (string[])fdi.Get(hexKey);
+        string[] cd = GetEntry(fdi, hexKey);
         if (cd != null)
         {
             if (cd[1] == string.Empty)
@@ -415,7 +415,7 @@ public class SpriteFontDecode
         // Поиск по тегам в файле языка (H)
         int texN;
         float texW;
-        string[] cd = (string[])fdi.Get(hexKey);
+        string[] cd = GetEntry(fdi, hexKey);
         if (cd != null)
         {
             // Номер атласа
@@ -468,6 +468,17 @@ public class SpriteFontDecode
         Rect res = new Rect(uvX, uvY, xw, u);
 
         return res;
+    }
+
+
+    /// <summary>
+    /// Returns the entry values; a single value is returned with an empty second value.
+    /// </summary>
+    private static string[] GetEntry(FontDict fdi, string key)
+    {
+        object v = fdi.Get(key);
+        string s = v as string;
+        return s != null ? new string[] { s, string.Empty } : (string[])v;
     }
 
 }
