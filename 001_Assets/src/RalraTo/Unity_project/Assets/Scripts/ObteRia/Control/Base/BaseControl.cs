@@ -713,6 +713,9 @@ public class BaseControl : MonoBehaviour {
       newMsgHash.Add("Message", newMsg);
 
       string paramString = prms["Parameters"] as string;
+      Hashtable innerPrms = prms["Parameters"] as Hashtable;
+      Hashtable innerOrig = innerPrms != null ? innerPrms["OriginalMessageHash"] as Hashtable : null;
+      if(innerOrig != null)  paramString = innerOrig["Parameters"] as string;
       if(paramString != null)  newMsgHash.Add("Parameters", paramString);
 
       if(retHash == null){
