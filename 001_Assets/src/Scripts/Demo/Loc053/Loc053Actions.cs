@@ -232,6 +232,7 @@ public class Loc053Actions : MGActions
             {
                 obj.transform.localEulerAngles = new Vector3(0, 0, 180);
             }
+            obj.transform.localEulerAngles = new Vector3(0, 0, Mathf.Repeat(Mathf.Round(angle.z / 90f) * 90f, 360f));
 
             angle = prt.transform.localEulerAngles;
             if (angle.z > 0 && angle.z < 3)
@@ -246,6 +247,7 @@ public class Loc053Actions : MGActions
             {
                 prt.transform.localEulerAngles = new Vector3(0, 0, 180);
             }
+            prt.transform.localEulerAngles = new Vector3(0, 0, Mathf.Repeat(Mathf.Round(angle.z / 90f) * 90f, 360f));
             _rotate = false;
         }
 
