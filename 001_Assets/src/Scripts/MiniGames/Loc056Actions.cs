@@ -340,6 +340,7 @@ public class Loc056Actions : MGActions
         SoundMgr.StopSound(this.gameObject);
         foreach (Man m in _listMan) {
             m.worked = false;
+            m.canChange = true;
             m.StopFoam();
         }
         windowControl.CallAction("ActoinCloseValve");
