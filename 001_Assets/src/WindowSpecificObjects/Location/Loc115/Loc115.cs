@@ -532,6 +532,7 @@ public class Loc115Actions : MonoBehaviour {
 				ArrayList _chips = _saved["chips"] as ArrayList;
 				for(int i = 0; i < _chips.Count; i++) {
 					this._mirrors[i].curAngle = (int)_chips[i];
+					this._mirrors[i].go.transform.localRotation = Quaternion.AngleAxis(this._mirrors[i].rays[this._mirrors[i].curAngle].rotate + this._mirrors[i].iAngle, Vector3.forward);
 				}
 			}
 			this._solved = _saved.Contains("solved") && (bool)_saved["solved"];
