@@ -388,7 +388,7 @@ public class SpriteTextMesh : MonoBehaviour {
 	}
 	
 	private void CreateMesh() {
-		string _mshName = XmlConvert.EncodeName("Tx" + text);
+		string _mshName = XmlConvert.EncodeName("Tx" + text + "_" + characterSize + "_" + letterSpacing + "_" + lineSpacing + "_" + (int)anchor + "_" + (int)alignment);
 		
 		if (_shmesh) {
 			if (sharedmeshes.Contains(_mshName)) {
