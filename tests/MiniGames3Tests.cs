@@ -79,6 +79,19 @@ public class MiniGames3Tests
 	}
 
 	[Fact]
+	public void Loc102zoom3_AfterARightThenAWrongPressTheSkipSetsEveryStone()
+	{
+		// Stone 5 (right), Stone 3 (wrong: the window's DoReset gives both back); the HUD's skip, once charged, presses all five
+		var moves = Clicks("Loc_102_zoom3", new[] { "Stone5", "Stone3" }, 1.5);
+		var run = Play("Loc_102_zoom3", out Hashtable config, out Hashtable player, out Hashtable shared,
+			moves.Concat(new[] { "wait 120", "click Console/border_Right/btn_Hint", "wait 5" }));
+		var saved = (Hashtable)config["Saved"];
+		Assert.True((bool)saved["solved"]);
+		Assert.Equal(new ArrayList { 5, 2, 4, 1, 3 }, (ArrayList)saved["places"]);
+		Assert.Contains("see Loc_102_zoom3/ST_on/st_on5", run["wait 5"]);
+	}
+
+	[Fact]
 	public void Loc110zoom2_LampsOneTwoFiveSix()
 	{
 		var run = Play("Loc_110_zoom2", out Hashtable config, out Hashtable player, out Hashtable shared,
