@@ -252,6 +252,30 @@ public class MiniGames3Tests
 		Assert.True(LocationSolved(shared, "Loc_115"));
 	}
 
+	[Fact]
+	public void Loc115_ReopenedMirrorsStandAsTheyWereTurned()
+	{
+		// mirrors 1, 2, 3, 3 turned (angles 1,1,2,0,0), then the game left; the next start shows each mirror (with its lamp) as it was
+		string user = Path.Combine(Path.GetTempPath(), "ObteRiaMG3" + Path.GetRandomFileName());
+		Directory.CreateDirectory(user);
+		try
+		{
+			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_115");
+			var first = PlayerRun.Run(user, new[] { "click MainMenu/Play", "wait 1" }.Concat(new[] { "1", "2", "3", "3" }
+				.SelectMany(n => new[] { "click Loc_115/anchormirror" + n + "/mirror" + n, "wait 0.5" })).Concat(new[] { "wait 1.5", "quit" }).ToArray());
+			var again = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "quit");
+			foreach (string n in new[] { "2", "3" })
+			{
+				string lamp = first["wait 1.5"].Split('\n').Single(l => l.Contains("see Loc_115/anchormirror" + n + "/lamp" + n + " "));
+				Assert.Contains(lamp, again["wait 1"]);
+			}
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
 	// The player as a running process, played a line at a time (the next move depends on what it shows): after each line a
 	// "wait 0" marks the end of that line's block.
 	sealed class LivePlayer : IDisposable
