@@ -166,6 +166,21 @@ public class MiniGames2Tests
 		Assert.Equal("880, 410, 0", ((ArrayList)saved["ChipsCurrPos"])[9]);
 	}
 
+	[Fact]
+	public void Loc057_ARedChipPoweredByBothEnergyChipsKeepsTwoBoltsWhenOneLeaves()
+	{
+		// the solve above, but Energy2 first put beside Red3 too (both power it), then carried on to its place: Red3 keeps
+		// the two bolts of g14-g16 that Energy1 still gives it
+		var moves = new List<string>();
+		foreach (string m in "Red3 160 280|Energy1 200 360|Energy2 120 360|Red4 320 280|Red1 160 540|Red2 320 540|Red5 440 410|Energy2 440 330|Double 880 410|Blue1 600 540|Blue2 760 540|Blue3 600 280|Blue4 760 280".Split('|'))
+		{
+			string[] p = m.Split(' ');
+			moves.Add("click Loc_057/" + p[0]);
+			moves.Add("click " + p[1] + " " + p[2]);
+		}
+		Solve("Loc_057", "Loc_058", moves);
+	}
+
 	// The rules the wins rest on: a wrong code, refused placements and moves.
 
 	[Fact]
