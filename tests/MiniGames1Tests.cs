@@ -275,6 +275,17 @@ public class MiniGames1Tests
 	}
 
 	[Fact]
+	public void Loc007_AChipDroppedOffTheBoardThenOnAnotherChip_SendsThatChipToTheTray()
+	{
+		// PK on (1,2), PT on (2,2); PK dropped off the board goes back; PK from the tray onto PT: PT goes to the tray, not to (1,2)
+		var p = Play("Loc_007", new[] {
+			"click " + Tray007(9), "click " + Cell007(1, 2), "wait 1", "click " + Tray007(10), "click " + Cell007(2, 2), "wait 1",
+			"click " + Cell007(1, 2), "click 760 450", "wait 1", "click " + Tray007(9), "click " + Cell007(2, 2) });
+		Assert.Contains("see Loc_007/PK at " + Cell007(2, 2).Replace(' ', ','), p.Blocks["wait 3"]);
+		Assert.Contains("see Loc_007/PT at " + Tray007(10).Replace(' ', ','), p.Blocks["wait 3"]);
+	}
+
+	[Fact]
 	public void Loc028_TheLastFlagOfAGateClosesIt_TheMouseCannotGoBack()
 	{
 		// gate 2-3 has one flag: passing it once closes it
