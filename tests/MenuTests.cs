@@ -214,4 +214,16 @@ public class MenuTests : IDisposable
 		Assert.DoesNotContain("see Tips/", run["click MainMenu/Play"]);
 		Assert.DoesNotContain("see MainMenu/Tip1", run["click MainMenu/Play"]);   // the sender is done
 	}
+
+	[Fact]
+	public void ASkippableTipSentByTheWindowItselfHidesOnAFarClick()
+	{
+		PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Nowhere");
+		// the main menu's own BeginInteractive sends ShowTips (number 1, skip): no control is the sender
+		PlayerRun.SaveConfig(user, "MainMenu", "menus/MainMenuWindowTip.xml");
+		var run = PlayerRun.Run(user, "wait 1", "click 60 60", "quit");
+		Assert.Contains("see Tips/border/textTips", run["wait 1"]);
+		Assert.DoesNotContain("see Tips/", run["click 60 60"]);
+		Assert.DoesNotContain("Exception", run["click 60 60"]);
+	}
 }
