@@ -110,6 +110,19 @@ public class ExtrasMenuTests : IDisposable
 	}
 
 	[Fact]
+	public void TrophyRoomWithoutASavedStateShowsItsFirstPage()
+	{
+		PlayerRun.NewProfile(user);
+		var room = new Hashtable();
+		PList.Load(Path.Combine(UnityEngine.EngineHost.ProjectRoot, "Load", "Controls", "TrophyRoom.xml"), room);
+		room.Remove("Saved");
+		PList.Save(PlayerFile("TrophyRoom.xml"), room, false);
+		var run = PlayerRun.Run(user, "click MainMenu/TrophyRoom", "wait 1", "quit");
+		Assert.Contains("\"Found 0/15\"", run["wait 1"]);
+		Assert.Contains("see TrophyRoom/herb1 ", run["wait 1"]);
+	}
+
+	[Fact]
 	public void AHerbFoundInTheFirstLocationIsCountedInTheTrophyRoomAndTheMainMenuShowsNoHud()
 	{
 		// the location's TrophyRoomMessageLink waits in Shared until the trophy room is loaded
