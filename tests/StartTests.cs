@@ -34,6 +34,28 @@ public class StartTests
 	}
 
 	[Fact]
+	public void AStartWithAProfileButNoActiveOneLoadsTheStandardDataAndAsksForAName()
+	{
+		string user = Path.Combine(Path.GetTempPath(), "ObteRiaStart" + Path.GetRandomFileName());
+		Directory.CreateDirectory(user);
+		try
+		{
+			PlayerRun.Run(user, "type Alice\\n", "quit");
+			string active = Directory.GetFiles(user, "_1_0041006C006900630065.xml", SearchOption.AllDirectories)[0];
+			string inactive = Path.Combine(Path.GetDirectoryName(active), "1_0041006C006900630065.xml");
+			File.Move(active, inactive);
+			var run = PlayerRun.Run(user, "quit");
+			Assert.Contains("see ProfileNew/Ok", run["start"]);
+			Assert.DoesNotContain("log Error", run["start"]);
+			Assert.True(File.Exists(inactive));
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	[Fact]
 	public void TheConsoleTextsHaveTheirFontTexture()
 	{
 		string user = Path.Combine(Path.GetTempPath(), "ObteRiaStart" + Path.GetRandomFileName());
