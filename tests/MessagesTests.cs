@@ -215,6 +215,24 @@ public class MessagesTests
 	}
 
 	[Fact]
+	public void ChangeObjectStateOntoAStateAnotherObjectHoldsTakesItsPlaceAndIsSaved()
+	{
+		string user = NewUser();
+		try
+		{
+			var run = Run(user, "States.xml", "click MainMenu/L1");
+			Assert.True(Clickable(run["start"], "L1"));
+			Assert.Null(See(run["click MainMenu/L1"], "L1"));
+			Assert.True(Clickable(run["click MainMenu/L1"], "L2"));
+			Assert.Equal("L2", Control(user, "L")["ActiveVisible"]);
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	[Fact]
 	public void ObjectMessagesAndTheCreatedObjectsShowHideCopyAndRestoreObjects()
 	{
 		string user = NewUser();
