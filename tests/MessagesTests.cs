@@ -233,6 +233,21 @@ public class MessagesTests
 	}
 
 	[Fact]
+	public void ASwitchTriggerCheckedWhileDisabledKeepsItsSavedCount()
+	{
+		string user = NewUser();
+		try
+		{
+			Run(user, "States.xml", "wait 1");
+			Assert.Equal(2, ((Hashtable)Control(user, "W")["Saved"])["Count"]);
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
+	}
+
+	[Fact]
 	public void ObjectMessagesAndTheCreatedObjectsShowHideCopyAndRestoreObjects()
 	{
 		string user = NewUser();
