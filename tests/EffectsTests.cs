@@ -158,6 +158,31 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Assert.Equal("", Errors());
 	}
 
+	// The Do effects' art of Do.xml: the main menu's textured sprite.
+	static Action DoArt(Texture2D art)
+	{
+		return () =>
+		{
+			GameObject menu = new GameObject("MainMenu");
+			Sprite("TexScroll", menu, 940f, 100f).renderer.material.mainTexture = art;
+			EngineHost.AddAsset("Menu/Prefabs/MainMenu", menu);
+		};
+	}
+
+	[Fact]
+	public void ScrollTextureUnpluggedGivesTheSpriteItsOwnMaterialBack()
+	{
+		Texture2D art = new Texture2D(8, 8, TextureFormat.ARGB32, false);
+		GameObject wnd = Start("Do.xml", DoArt(art));
+		Renderer scroll = wnd.transform.Find("Scroll").renderer;
+		Assert.Equal("Simple/Back2", scroll.material.shader.name);
+		InProcess.Click(wnd.transform.Find("FxStop").gameObject);
+		Assert.Equal(1, Logged("ScrollDone"));
+		Assert.NotNull(scroll.material);
+		Assert.NotEqual("Simple/Back2", scroll.material.shader.name);
+		Assert.Equal("", Errors());
+	}
+
 	// A cut-scene prefab as the engine's asset: the script and an Animation on the root, and the children at these paths
 	// (each drawn, with an emitter and an Animation).
 	static void AddFX(string name, params string[] paths)
