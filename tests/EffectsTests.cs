@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ObteRia;
@@ -181,6 +182,27 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		Assert.NotNull(scroll.material);
 		Assert.NotEqual("Simple/Back2", scroll.material.shader.name);
 		Assert.Equal("", Errors());
+	}
+
+	// The game's own culture, ru-RU, writes a comma for the decimal point: the configs' numbers (0.5) are read all the same.
+	[Fact]
+	public void TheConfigsDecimalNumbersReadUnderTheGamesOwnCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+		try
+		{
+			GameObject wnd = Start("Do.xml", DoArt(new Texture2D(8, 8, TextureFormat.ARGB32, false)));
+			Assert.Equal("", Errors());
+			Renderer scroll = wnd.transform.Find("Scroll").renderer;
+			float offset = scroll.material.GetTextureOffset("_SecondTex").x;
+			EngineHost.Run(1f);
+			Assert.Equal(offset - 0.5f, scroll.material.GetTextureOffset("_SecondTex").x, 1);   // speedX 0.5
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 	}
 
 	// A cut-scene prefab as the engine's asset: the script and an Animation on the root, and the children at these paths
