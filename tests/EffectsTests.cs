@@ -205,6 +205,22 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		}
 	}
 
+	// A sound played again on a source that still holds its clip (the dialogue player keeps its source) plays again.
+	[Fact]
+	public void ASoundPlayedAgainOnItsSourcePlaysAgain()
+	{
+		Start("Do.xml", DoArt(new Texture2D(8, 8, TextureFormat.ARGB32, false)));
+		SoundMgr.PlayDialogue("SoundTest");
+		EngineHost.Step(1);
+		AudioSource dialogue = GameObject.Find("DialoguePlayer").audio;
+		Assert.True(dialogue.isPlaying);
+		EngineHost.Run(dialogue.clip.length + 0.5f);
+		Assert.False(dialogue.isPlaying);
+		SoundMgr.PlayDialogue("SoundTest");
+		EngineHost.Step(1);
+		Assert.True(dialogue.isPlaying && SoundMgr.IsSoundPlayed("SoundTest"));
+	}
+
 	// A cut-scene prefab as the engine's asset: the script and an Animation on the root, and the children at these paths
 	// (each drawn, with an emitter and an Animation).
 	static void AddFX(string name, params string[] paths)
