@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using ObteRia;
@@ -156,6 +157,68 @@ public class EffectsTests : IDisposable, IClassFixture<EffectsTests.UserFolder>
 		EngineHost.Run(2f);
 		Assert.Equal(0, obj("Dust").transform.childCount);   // the stopped particles go when their last one has died
 		Assert.Equal("", Errors());
+	}
+
+	// The Do effects' art of Do.xml: the main menu's textured sprite.
+	static Action DoArt(Texture2D art)
+	{
+		return () =>
+		{
+			GameObject menu = new GameObject("MainMenu");
+			Sprite("TexScroll", menu, 940f, 100f).renderer.material.mainTexture = art;
+			EngineHost.AddAsset("Menu/Prefabs/MainMenu", menu);
+		};
+	}
+
+	[Fact]
+	public void ScrollTextureUnpluggedGivesTheSpriteItsOwnMaterialBack()
+	{
+		Texture2D art = new Texture2D(8, 8, TextureFormat.ARGB32, false);
+		GameObject wnd = Start("Do.xml", DoArt(art));
+		Renderer scroll = wnd.transform.Find("Scroll").renderer;
+		Assert.Equal("Simple/Back2", scroll.material.shader.name);
+		InProcess.Click(wnd.transform.Find("FxStop").gameObject);
+		Assert.Equal(1, Logged("ScrollDone"));
+		Assert.NotNull(scroll.material);
+		Assert.NotEqual("Simple/Back2", scroll.material.shader.name);
+		Assert.Equal("", Errors());
+	}
+
+	// The game's own culture, ru-RU, writes a comma for the decimal point: the configs' numbers (0.5) are read all the same.
+	[Fact]
+	public void TheConfigsDecimalNumbersReadUnderTheGamesOwnCulture()
+	{
+		CultureInfo culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("ru-RU");
+		try
+		{
+			GameObject wnd = Start("Do.xml", DoArt(new Texture2D(8, 8, TextureFormat.ARGB32, false)));
+			Assert.Equal("", Errors());
+			Renderer scroll = wnd.transform.Find("Scroll").renderer;
+			float offset = scroll.material.GetTextureOffset("_SecondTex").x;
+			EngineHost.Run(1f);
+			Assert.Equal(offset - 0.5f, scroll.material.GetTextureOffset("_SecondTex").x, 1);   // speedX 0.5
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
+	}
+
+	// A sound played again on a source that still holds its clip (the dialogue player keeps its source) plays again.
+	[Fact]
+	public void ASoundPlayedAgainOnItsSourcePlaysAgain()
+	{
+		Start("Do.xml", DoArt(new Texture2D(8, 8, TextureFormat.ARGB32, false)));
+		SoundMgr.PlayDialogue("SoundTest");
+		EngineHost.Step(1);
+		AudioSource dialogue = GameObject.Find("DialoguePlayer").audio;
+		Assert.True(dialogue.isPlaying);
+		EngineHost.Run(dialogue.clip.length + 0.5f);
+		Assert.False(dialogue.isPlaying);
+		SoundMgr.PlayDialogue("SoundTest");
+		EngineHost.Step(1);
+		Assert.True(dialogue.isPlaying && SoundMgr.IsSoundPlayed("SoundTest"));
 	}
 
 	// A cut-scene prefab as the engine's asset: the script and an Animation on the root, and the children at these paths

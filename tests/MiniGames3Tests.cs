@@ -79,6 +79,19 @@ public class MiniGames3Tests
 	}
 
 	[Fact]
+	public void Loc102zoom3_AfterARightThenAWrongPressTheSkipSetsEveryStone()
+	{
+		// Stone 5 (right), Stone 3 (wrong: the window's DoReset gives both back); the HUD's skip, once charged, presses all five
+		var moves = Clicks("Loc_102_zoom3", new[] { "Stone5", "Stone3" }, 1.5);
+		var run = Play("Loc_102_zoom3", out Hashtable config, out Hashtable player, out Hashtable shared,
+			moves.Concat(new[] { "wait 120", "click Console/border_Right/btn_Hint", "wait 5" }));
+		var saved = (Hashtable)config["Saved"];
+		Assert.True((bool)saved["solved"]);
+		Assert.Equal(new ArrayList { 5, 2, 4, 1, 3 }, (ArrayList)saved["places"]);
+		Assert.Contains("see Loc_102_zoom3/ST_on/st_on5", run["wait 5"]);
+	}
+
+	[Fact]
 	public void Loc110zoom2_LampsOneTwoFiveSix()
 	{
 		var run = Play("Loc_110_zoom2", out Hashtable config, out Hashtable player, out Hashtable shared,
@@ -237,6 +250,30 @@ public class MiniGames3Tests
 		Assert.Equal(new ArrayList { 1, 1, 2, 1, 2 }, (ArrayList)saved["chips"]);
 		foreach (string n in new[] { "2", "3", "4", "5" }) Assert.Contains("see Loc_115/anchormirror" + n + "/lamp" + n, run["wait 3"]);
 		Assert.True(LocationSolved(shared, "Loc_115"));
+	}
+
+	[Fact]
+	public void Loc115_ReopenedMirrorsStandAsTheyWereTurned()
+	{
+		// mirrors 1, 2, 3, 3 turned (angles 1,1,2,0,0), then the game left; the next start shows each mirror (with its lamp) as it was
+		string user = Path.Combine(Path.GetTempPath(), "ObteRiaMG3" + Path.GetRandomFileName());
+		Directory.CreateDirectory(user);
+		try
+		{
+			PlayerRun.NewProfile(user, "FirstRun", false, "LastWindow", "Loc_115");
+			var first = PlayerRun.Run(user, new[] { "click MainMenu/Play", "wait 1" }.Concat(new[] { "1", "2", "3", "3" }
+				.SelectMany(n => new[] { "click Loc_115/anchormirror" + n + "/mirror" + n, "wait 0.5" })).Concat(new[] { "wait 1.5", "quit" }).ToArray());
+			var again = PlayerRun.Run(user, "click MainMenu/Play", "wait 1", "quit");
+			foreach (string n in new[] { "2", "3" })
+			{
+				string lamp = first["wait 1.5"].Split('\n').Single(l => l.Contains("see Loc_115/anchormirror" + n + "/lamp" + n + " "));
+				Assert.Contains(lamp, again["wait 1"]);
+			}
+		}
+		finally
+		{
+			Directory.Delete(user, true);
+		}
 	}
 
 	// The player as a running process, played a line at a time (the next move depends on what it shows): after each line a
