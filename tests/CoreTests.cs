@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using Xunit;
 
-// The game's own core (issues 5, 6, 7): the natural order of an action's messages, the controls driven by the mouse,
+// The game's own core: the natural order of an action's messages, the controls driven by the mouse,
 // a tween started by an action. tests/data/core/MainMenuTestControls.xml adds to the
 // main menu's config a Button, a Checkbox (marker TestCheckMark), a Chip, TestMover and their actions; the test puts
 // the result into the profile as the menu's saved config, which BaseControl.LoadConfig reads.

@@ -8,7 +8,7 @@ using ObteRia;
 using UnityEngine;
 using Xunit;
 
-// Effects, sound, video and text (issue 15). The game runs in this process, started as the player starts it (the main
+// Effects, sound, video and text. The game runs in this process, started as the player starts it (the main
 // object with its camera and GameStart), so that a test can add the engine's assets (prefabs with children, animations,
 // emitters) as the host would and look at what the effects did. The test data config (tests/data/effects/) is merged
 // into the main menu's config and saved as the profile's saved main menu, the window shown from the start.

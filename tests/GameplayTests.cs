@@ -6,7 +6,7 @@ using ObteRia;
 using UnityEngine;
 using Xunit;
 
-// The gameplay layer (issue 10): WindowMgr's navigation, the HUD "Console", the inventory, the map, a dialogue,
+// The gameplay layer: WindowMgr's navigation, the HUD "Console", the inventory, the map, a dialogue,
 // a hidden-object scene and the first location Loc_001, each played through the player from the main menu.
 public class GameplayTests
 {

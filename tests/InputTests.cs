@@ -5,7 +5,7 @@ using ObteRia;
 using UnityEngine;
 using Xunit;
 
-// Input (issue 16): InputMgr and MouseListener, the cheat keys, DelayInput, the mouse and keyboard controls, the game editor
+// Input: InputMgr and MouseListener, the cheat keys, DelayInput, the mouse and keyboard controls, the game editor
 // (GameEditor, in the editor only: the player's --editor), and windows whose bundle or config is missing. The menu tests add
 // tests/data/input/MainMenu*.xml to the main menu's config as the profile's saved config; the editor and location tests run
 // on a project folder of their own (-projectPath: links to Load/ and Resources/, with their own Controls, Bundles and texts),

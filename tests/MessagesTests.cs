@@ -6,7 +6,7 @@ using System.Runtime.CompilerServices;
 using ObteRia;
 using Xunit;
 
-// The window config's action messages (issue 11), a family per test: the test data config (tests/data/messages/) is the
+// The window config's action messages, a family per test: the test data config (tests/data/messages/) is the
 // profile's saved config of the main menu, the window shown from the start; the player clicks and waits, and the test
 // checks what it saw and logged and what the game saved.
 public class MessagesTests

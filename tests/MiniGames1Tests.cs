@@ -6,7 +6,7 @@ using System.Linq;
 using ObteRia;
 using Xunit;
 
-// Mini-games, part 1 (issue 12): each game played from its window through the real moves (clicks and drags) to its
+// Mini-games, part 1: each game played from its window through the real moves (clicks and drags) to its
 // solved state, and the MGActions paths every game shares (skip, reset, a solved game read back from its config).
 public class MiniGames1Tests
 {

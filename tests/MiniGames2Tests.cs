@@ -5,7 +5,7 @@ using System.Linq;
 using ObteRia;
 using Xunit;
 
-// Mini-games, part 2 (issue 13): each game played from its window through the real moves to its solved state.
+// Mini-games, part 2: each game played from its window through the real moves to its solved state.
 public class MiniGames2Tests
 {
 	// Plays the window reached as the saved LastWindow through the moves (after its opening settles); returns what the player
