@@ -88,12 +88,12 @@ public class BundleMgr : MonoBehaviour {
 		{
 			GameObject.Destroy(bundleLoadParam.go);
 			bundleLoadParam.go = null;
-			bundleLoadParam.obj = null;
-			if (bundleLoadParam.bundle != null)
-			{
-				bundleLoadParam.bundle.Unload(true);
-				bundleLoadParam.bundle = null;
-			}
+		}
+		bundleLoadParam.obj = null;
+		if (bundleLoadParam.bundle != null)
+		{
+			bundleLoadParam.bundle.Unload(true);
+			bundleLoadParam.bundle = null;
 		}
 	}
 
